@@ -1,0 +1,74 @@
+using MelveVo.Plugin.Misc.CMSManager.Services;
+using Microsoft.AspNetCore.Mvc;
+using Nop.Services.Configuration;
+using Nop.Services.Security;
+using Nop.Services.Stores;
+using Nop.Web.Areas.Admin.Controllers;
+using Nop.Web.Areas.Admin.Factories;
+using Nop.Services.Media;
+using Nop.Core.Domain.Media;
+using Microsoft.AspNetCore.StaticFiles;
+using Microsoft.AspNetCore.Http.Features;
+using Nop.Core;
+using Nop.Services.Messages;
+using MelveVo.Plugin.Misc.CMSManager.Models.Admin;
+using MelveVo.Plugin.Misc.CMSManager.Services.FileManager;
+using MelveVo.Plugin.Misc.CMSManager.Helpers;
+using Nop.Web.Framework.Mvc.Filters;
+using MelveVo.Plugin.Misc.CMSManager.Domain;
+using MelveVo.Plugin.Misc.CMSManager.Services.Services;
+using System.Text.Json;
+using MelveVo.Plugin.Misc.CMSManager.Extensions;
+using Nop.Services.Seo;
+using Nop.Core.Domain.Catalog;
+using Nop.Core.Domain.Seo;
+using Nop.Web.Framework.Models.Extensions;
+using FluentValidation.Validators;
+using Nop.Services.Catalog;
+using Nop.Data;
+using MelveVo.Plugin.Misc.CMSManager.Models;
+using MelveVo.Plugin.Misc.CMSManager.Services.Models;
+
+namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin;
+
+public partial class CMSManagerSettingsController : BaseAdminController
+    {
+        protected async Task<CMSPage> CreateGroupedPageAsync(string name, int parentPageId, int pageTemplateId)
+        {
+            var model = new CMSPage
+            {
+                Name = name,
+                PageType = PageType.GroupedPage,
+                ParentPageId = parentPageId,
+                Published = true,
+                CreatedOnUtc = DateTime.UtcNow,
+                UpdatedOnUtc = DateTime.UtcNow,
+                DateUtc = DateTime.UtcNow,
+                PageTemplateId = pageTemplateId
+            };
+
+            await _CMSManagerService.InsertPageAsync(model);
+
+            if (name == "")
+                name = "Grouped Pages";
+
+            // Generate slug
+            var urlRecord = _urlRecordRepository;
+            var slug = new UrlRecord
+            {
+                EntityId = model.Id,
+                EntityName = "CMSPage",
+                LanguageId = 0,
+                IsActive = true
+            };
+            slug.Slug = await _urlRecordService.ValidateSeNameAsync(
+                model,
+                "", // no explicit slug
+                name,
+                true
+            );
+            await urlRecord.InsertAsync(slug, true);
+
+            return model;
+        }
+    }

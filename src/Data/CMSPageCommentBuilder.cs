@@ -1,0 +1,17 @@
+using System.Data;
+using FluentMigrator.Builders.Create.Table;
+using MelveVo.Plugin.Misc.CMSManager.Domain;
+using Nop.Data.Extensions;
+using Nop.Data.Mapping.Builders;
+
+namespace MelveVo.Plugin.Misc.CMSManager.Data
+{
+    public class CMSPageCommentBuilder : NopEntityBuilder<CMSPageComment>
+    {
+        public override void MapEntity(CreateTableExpressionBuilder table)
+        {
+            table
+                .WithColumn(nameof(CMSPageComment.PageId)).AsInt32().ForeignKey<CMSPage>(onDelete: Rule.Cascade);
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Data;
+using FluentMigrator.Builders.Create.Table;
+using MelveVo.Plugin.Misc.CMSManager.Domain;
+using Nop.Data.Extensions;
+using Nop.Data.Mapping.Builders;
+
+namespace MelveVo.Plugin.Misc.CMSManager.Data
+{
+    public class CMSPageProductBuilder : NopEntityBuilder<CMSPageProduct>
+    {
+        public override void MapEntity(CreateTableExpressionBuilder table)
+        {
+            table
+                .WithColumn(nameof(CMSPageProduct.PageId)).AsInt32().ForeignKey<CMSPage>(onDelete: Rule.Cascade)
+                .WithColumn(nameof(CMSPageProduct.ProductId)).AsInt32().Indexed();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using Nop.Web.Framework.Models;
+
+namespace MelveVo.Plugin.Misc.CMSManager.Models.Admin;
+
+public record ChildSimplePageListModel : BasePagedListModel<ChildSimplePageModel>
+{
+}

@@ -1,0 +1,16 @@
+using MelveVo.Plugin.Misc.CMSManager.Domain;
+using MelveVo.Plugin.Misc.CMSManager.Infrastructure.Cache;
+using Nop.Core.Configuration;
+using Nop.Core.Events;
+using Nop.Services.Caching;
+using Nop.Services.Configuration;
+
+namespace MelveVo.Plugin.Misc.CMSManager.Services.Caching;
+
+    public class PageTemplateEventConsumer : CacheEventConsumer<CMSPageTemplate>
+    {
+        protected override async Task ClearCacheAsync(CMSPageTemplate entity)
+        {
+            await RemoveAsync(ModelCacheEventConsumer.PageTemplatesAllCacheKey);
+        }
+    } 
