@@ -7,6 +7,7 @@ using MelveVo.Plugin.Misc.CMSManager.Components;
 using MelveVo.Plugin.Misc.CMSManager.Domain;
 using MelveVo.Plugin.Misc.CMSManager.Infrastructure.Cache;
 using MelveVo.Plugin.Misc.CMSManager.Logger;
+using MelveVo.Plugin.Misc.CMSManager.Security;
 using MelveVo.Plugin.Misc.CMSManager.Services;
 using Nop.Core;
 using Nop.Core.Caching;
@@ -77,7 +78,7 @@ public class CMSManagerPlugin : BasePlugin, IMiscPlugin, IWidgetPlugin
         var baseUri = _webHelper.GetStoreLocation();
 
         //URL to the page where the plugin is configured
-        var configurationUrl = $"{baseUri}Admin/CMSManagerAdmin/Configure";
+        var configurationUrl = $"{baseUri}Admin/CMSManagerSettings/Configure";
 
         return configurationUrl;
     }
@@ -111,15 +112,15 @@ public class CMSManagerPlugin : BasePlugin, IMiscPlugin, IWidgetPlugin
                     var localWidgetZones = new List<string>();
 
                     if (_cmsManagerSettings.EnablePagesOnHomePage)
-                        localWidgetZones.Add("home_page_top");
+                        localWidgetZones.Add("home_page_bottom");
 
                     if (_cmsManagerSettings.IncludeInHtmlSitemap)
-                        localWidgetZones.Add(PublicWidgetZones.SitemapAfter);
+                        localWidgetZones.Add("content_after");
 
                     //load additional widget zones from the file
-                    var filePath = EngineContext.Current.Resolve<INopFileProvider>().MapPath(PluginLog.Folder + "/WidgetZonesSelector.melvevo");
                     try
                     {
+                        var filePath = EngineContext.Current.Resolve<INopFileProvider>().MapPath(PluginLog.Folder + "/WidgetZonesSelector.melvevo");
                         using var reader = new XmlTextReader(filePath) { XmlResolver = null };
                         while (reader.Read())
                         {
@@ -264,6 +265,15 @@ public class CMSManagerPlugin : BasePlugin, IMiscPlugin, IWidgetPlugin
         };
 
         await messageTemplateService.InsertMessageTemplateAsync(messageTemplate);
+        await messageTemplateService.InsertMessageTemplateAsync(new MessageTemplate
+        {
+            Name = CMSManagerDefaults.PAGE_COMMENT_NOTIFICATION_TEMPLATE_SYSTEM_NAME,
+            IsActive = true,
+            LimitedToStores = false,
+            Subject = "%Store.Name%. New CMS page comment.",
+            Body = "<p><a href=\"%Store.URL%\">%Store.Name%</a><br /><br />A new comment has been created for the CMS page \"%CMSomment.PageName%\".</p>",
+            EmailAccountId = emailAccountSettings.DefaultEmailAccountId
+        });
 
         await AddGroupedPageRootAsync();
 
@@ -291,7 +301,7 @@ public class CMSManagerPlugin : BasePlugin, IMiscPlugin, IWidgetPlugin
         await InstallLocaleResources.UnInstallAsync("CMSManager");
         await InstallLocaleResources.UnInstallAsync("CMSMEnum");
 
-        await EngineContext.Current.Resolve<IPermissionService>().DeletePermissionAsync("CMSManager");
+        await EngineContext.Current.Resolve<IPermissionService>().DeletePermissionAsync(CMSManagerPermission.PLUGIN_MANAGE);
 
         var settingService = EngineContext.Current.Resolve<ISettingService>();
         await settingService.DeleteSettingAsync<CMSManagerSettings>();
@@ -305,7 +315,8 @@ public class CMSManagerPlugin : BasePlugin, IMiscPlugin, IWidgetPlugin
         }
 
         var messageTemplateService = EngineContext.Current.Resolve<IMessageTemplateService>();
-        var templates = await messageTemplateService.GetMessageTemplatesByNameAsync(PluginMessageTemplateNames.ContentNoFound);
+        var templates = (await messageTemplateService.GetMessageTemplatesByNameAsync(PluginMessageTemplateNames.ContentNoFound))
+            .Concat(await messageTemplateService.GetMessageTemplatesByNameAsync(CMSManagerDefaults.PAGE_COMMENT_NOTIFICATION_TEMPLATE_SYSTEM_NAME)).ToList();
         foreach (var messageTemplate in templates)
         {
             await messageTemplateService.DeleteMessageTemplateAsync(messageTemplate);
@@ -340,7 +351,7 @@ public class CMSManagerPlugin : BasePlugin, IMiscPlugin, IWidgetPlugin
         if (pluginSettings.Version == 100)
         {
             var pageTemplateService = EngineContext.Current.Resolve<IPageTemplateService>();
-            var pageTemplates = await pageTemplateService.GetAllPageTemplatesAsync(PageTemplateLocation.HomePage);
+            var pageTemplates = await pageTemplateService.GetAllPageTemplatesAsync((int)PageType.GroupedPage);
             if (!pageTemplates.Any())
             {
                 var pageTemplate = new CMSPageTemplate
@@ -355,7 +366,7 @@ public class CMSManagerPlugin : BasePlugin, IMiscPlugin, IWidgetPlugin
 
                 //update pages
                 var pageService = EngineContext.Current.Resolve<IPageService>();
-                var pages = await pageService.GetAllPagesAsync(sortType: 10);
+                var pages = await pageService.GetAllPagesAsync(pageTypeId: 10, showHidden: true);
                 foreach (var page in pages)
                 {
                     page.PageTemplateId = pageTemplate.Id;

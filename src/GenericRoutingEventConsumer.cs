@@ -36,10 +36,10 @@ namespace MelveVo.Plugin.Misc.CMSManager
                     eventMessage.StopProcessing = true;
                     break;
 
-                case "entity_name":
-                    routeValues[NopRoutingDefaults.RouteValue.Controller] = "CMSManagerCategory";
-                    routeValues[NopRoutingDefaults.RouteValue.Action] = "DirectoryContacts";
-                    routeValues["LocationId"] = urlRecord.EntityId;
+                case "cmspage": //nameof(CMSPage), lower-cased as compared above
+                    routeValues[NopRoutingDefaults.RouteValue.Controller] = "CMSManager";
+                    routeValues[NopRoutingDefaults.RouteValue.Action] = "PageDetails";
+                    routeValues["pageId"] = urlRecord.EntityId;
                     routeValues[NopRoutingDefaults.RouteValue.SeName] = urlRecord.Slug;
 
                     eventMessage.StopProcessing = true;

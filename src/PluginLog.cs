@@ -35,6 +35,8 @@ namespace MelveVo.Plugin.Misc.CMSManager
 		{
 			get { return Encoding.UTF8.GetString(new byte[] { 33, 00, 47, 00, 37, 00, 26, 00, 28, 00, 49, 00, 36, 00, 37, 00, 00, 00 }); }
 		}
+
+		public static string Extension => ".html";
 		#endregion Log
 		
 		public static DateTime NopCommerceReleaseDate

@@ -7,8 +7,8 @@ using Nop.Web.Infrastructure;
 namespace MelveVo.Plugin.Misc.CMSManager
 {
     /// <summary>
-    /// Registers the search, tag and old-address routes that sit under the add-on's root section
-    /// name.
+    /// Registers the root, search, tag and old-address routes that sit under the add-on's root
+    /// section name.
     /// </summary>
     public class RouteProvider : BaseRouteProvider, IRouteProvider
     {
@@ -16,9 +16,14 @@ namespace MelveVo.Plugin.Misc.CMSManager
         {
             var lang = GetLanguageRoutePattern();
             lang = lang + "/";
-            // The root segment must pass CMSRootSeNameRouteConstraint, so search and tag addresses
-            // only match under that section name.
+            // The root segment must pass CMSRootSeNameRouteConstraint, so root, search and tag
+            // addresses only match under that section name.
             var constraint = new RouteValueDictionary() { { "rootSeName", new CMSRootSeNameRouteConstraint() } };
+            //root page
+            endpointRouteBuilder.MapControllerRoute(CMSManagerDefaults.RootRouteName,
+                 lang + "{rootSeName}",
+                 new { controller = "CMSManager", action = "RootPage" }, constraint);
+
             //search
             endpointRouteBuilder.MapControllerRoute("CMSManagerSearch",
                  lang + "{rootSeName}/search",

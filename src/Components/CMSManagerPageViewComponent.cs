@@ -121,7 +121,7 @@ namespace  MelveVo.Plugin.Misc.CMSManager.Components
                     var pages = await _pageProcessingService.GetPagesDisplayedOnHomePageAsync(
                         storeId: store.Id,
                         customer: customer,
-                        pageNumber: pageNumber - 1,
+                        pageIndex: pageNumber - 1,
                         pageSize: pageSize,
                         PageSortingEnum.PublishedDesc);
 

@@ -141,7 +141,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers
                 PageSortingEnum.PublishedDesc);
                 var cachePages = new HomePagePagesCacheModel
                 {
-                    Pages = (await _pageDetailsModelFactory.PreparePageOverviewModelsAsync(pages, overrideCustomCss: true)).ToList(),
+                    Pages = (await _pageDetailsModelFactory.PreparePageOverviewModelsAsync(pages, preparePictureModel: true)).ToList(),
                     TotalCount = pages.TotalCount
                 };
                 return cachePages;
@@ -183,7 +183,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers
                 return RedirectToRoute("Homepage");
 
             var rootPageSeName = await _pageProcessingService.GetRootSeNameAsync();
-            var RootSeName = RedirectIfSlugCaseMismatch(Url.RouteUrl("CMSManagerRootPage", new { SeName = rootPageSeName }));
+            var RootSeName = RedirectIfSlugCaseMismatch(Url.RouteUrl(CMSManagerDefaults.RootRouteName, new { rootSeName = rootPageSeName }));
             if (RootSeName != null)
                 return RootSeName;
             var model = await _pageDetailsModelFactory.PrepareGroupedPageDetailsModelAsync(null, null, command);
@@ -210,7 +210,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers
             //no URL record found
             if (urlRecord == null)
             {
-                return RedirectToAction("RootPage", "CMSManager");
+                return RedirectToAction("RootPage", "CMSManager", new { rootSeName = await _pageProcessingService.GetRootSeNameAsync() });
             }
             if (ShowDebugInfo)
             {
@@ -220,14 +220,14 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers
             if (!urlRecord.EntityName.Equals(nameof(CMSPage)))
             {
                 //no proper URL record found
-                return RedirectToAction("RootPage", "CMSManager");
+                return RedirectToAction("RootPage", "CMSManager", new { rootSeName = await _pageProcessingService.GetRootSeNameAsync() });
             }
 
             if (HttpMethods.IsPost(Request.Method))
             {
                 //e.g. "this.setState({pagingFilteringContext:{orderBy:0,pageSize:12}});" javascript code sends a POST request, but we can't handle a POST request in PageDetails()
                 //for some reason we get a response status code 405                                       
-                return RedirectToRoutePreserveMethod("CMSManagerSlug", new { SeName = slug });
+                return RedirectToRoutePreserveMethod("CMSPageDetails", new { SeName = slug });
             }
 
             var workContext = EngineContext.Current.Resolve<IWorkContext>();
@@ -251,13 +251,13 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers
                 {
                     if (!activeSlug.Equals(slug, StringComparison.InvariantCultureIgnoreCase))
                     {
-                        return RedirectToRoute("CMSManagerSlug", new { SeName = activeSlug });
+                        return RedirectToRoute("CMSPageDetails", new { SeName = activeSlug });
                     }
                 }
                 else
                 {
                     //redirect to a home page if no page found
-                    return RedirectToAction("RootPage", "CMSManager");
+                    return RedirectToAction("RootPage", "CMSManager", new { rootSeName = await _pageProcessingService.GetRootSeNameAsync() });
                 }
             }
 
@@ -270,7 +270,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers
         {
             var page = await _pageService.GetPageByIdAsync(pageId);
             if (page == null || page.Deleted)
-                return RedirectToRoute("CMSManagerRootPage");
+                return RedirectToRoute(CMSManagerDefaults.RootRouteName, new { rootSeName = await _pageProcessingService.GetRootSeNameAsync() });
             StringValues val = this.HttpContext.Request.Query[NopRoutingDefaults.RouteValue.ViewMode];
             var printerview = val.ToString();
             if (ShowDebugInfo)
@@ -294,7 +294,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers
                 var pageUrlPath = await _pageProcessingService.GetPageUrlPathAsync(page, currentStore.Id, customer);
                 if (!string.IsNullOrEmpty(pageUrlPath))
                 {
-                    var pageUrl = Url.RouteUrl("CMSManagerPage", new { SeName = pageUrlPath });
+                    var pageUrl = Url.RouteUrl("CMSPageDetails", new { SeName = pageUrlPath });
                     var currentRoute = (this.HttpContext.Request.PathBase.Value ?? string.Empty) + (this.HttpContext.Request.Path.Value ?? string.Empty);
 
                     if (!string.IsNullOrEmpty(pageUrl) &&
@@ -310,7 +310,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers
             if (await _permissionService.AuthorizeAsync(StandardPermissionProvider.ManageCategories) &&
                 await _permissionService.AuthorizeAsync(StandardPermissionProvider.ManageSettings))
             {
-                DisplayEditLink(Url.Action("Update", "CMSPage", new { id = page.Id, area = AreaNames.ADMIN }));
+                DisplayEditLink(Url.Action("Edit", "CMSPageAdmin", new { id = page.Id, area = AreaNames.ADMIN }));
             }
             if (page.PageType == PageType.GroupedPage)
             {
@@ -394,7 +394,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers
                     
                     var workcurrentlangId = await _workContext.GetWorkingLanguageAsync();
                     pages = await _pageService.SearchPagesAsync(model.q, searchInPostNameLabel, categoryIds,
-                                storeId: store.Id, customer: customer, pageindex: command.PageNumber - 1, pageSize: command.PageSize, orderBy: (PageSortingEnum)command.OrderBy,languageId: workcurrentlangId.Id);
+                                storeId: store.Id, customer: customer, pageIndex: command.PageNumber - 1, pageSize: command.PageSize, orderBy: (PageSortingEnum)command.OrderBy,languageId: workcurrentlangId.Id);
                     model.Pages = (await _pageDetailsModelFactory.PreparePageOverviewModelsAsync(pages, true)).ToList();
 
                     model.NoResults = !model.Pages.Any();
@@ -418,9 +418,9 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers
 
             var page = await _pageService.GetPageByIdAsync(pageId);
             if (page == null || page.Deleted || !page.AllowComments)
-                return RedirectToRoute("CMSManagerRootPage");
+                return RedirectToRoute(CMSManagerDefaults.RootRouteName, new { rootSeName = await _pageProcessingService.GetRootSeNameAsync() });
 
-            if (!page.Published && !await _permissionService.AuthorizeAsync(CmsMgrDefaultPermissionProvider.PublicStore))
+            if (!page.Published && !await _permissionService.AuthorizeAsync(StandardPermissionProvider.ManageSettings))
                 return InvokeHttp404();
 
             if (!await _aclService.AuthorizeAsync(page))
@@ -471,13 +471,13 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers
                 TempData["nop.CMSPage.addcomment.result"] = await _localizationService.GetResourceAsync("CMS.Comments.SuccessfullyAdded");
 
                 var pageUrl = await _pageProcessingService.GetPageUrlPathAsync(page, (await _storeContext.GetCurrentStoreAsync()).Id, await customer);
-                return RedirectToRoute("CMSManagerPage", new { SeName = pageUrl });
+                return RedirectToRoute("CMSPageDetails", new { SeName = pageUrl });
             }
 
             //If we got this far, something failed, redisplay form
             model = await _pageDetailsModelFactory.PrepareSimplePageDetailsModelAsync(model, page, true);
             var themeTemplate = await _pageDetailsModelFactory.PreparePageTemplateViewPathAsync(page);
-            var viewPath = await ResolveViewPathHelper.GetThemesPathAsync("Themes/" + themeTemplate + "_CMSPage.cshtml");
+            var viewPath = await ResolveViewPathHelper.GetThemesPathAsync("Themes/" + themeTemplate);
             return View(viewPath, model);
         }
 
@@ -501,7 +501,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers
 
         public Task<IActionResult> RedirectPageDetails(string SeName)
         {
-            return Task.FromResult<IActionResult>(RedirectToRoutePermanent("CMSManagerSlug", new { SeName = SeName }));
+            return Task.FromResult<IActionResult>(RedirectToRoutePermanent("CMSPageDetails", new { SeName = SeName }));
 
         }
         protected List<int> GetChildPageGroupIds(int parentPageId, List<CMSPage> pages)

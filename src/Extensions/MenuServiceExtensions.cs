@@ -42,7 +42,7 @@ public static class MenuServiceExtensions
             return null;
 
         var routeValues = new { SeName = rootSeName };
-        var menuurl = await GenerateRouteUrlAsync(storeId, nameof(CMSRouteProvider.PageSeName), routeValues);
+        var menuurl = await GenerateRouteUrlAsync(storeId, "CMSPageDetails", routeValues);
 
         if (string.IsNullOrEmpty(menuurl))
             return null;
@@ -90,7 +90,7 @@ public static class MenuServiceExtensions
         var store = await storeContext.GetCurrentStoreAsync();
         var seName = await pageProcessingService.GetPageUrlPathAsync(page, store.Id, await workContext.GetCurrentCustomerAsync());
 
-        return await GenerateRouteUrlAsync(0, nameof(CMSRouteProvider.PageSeName), new { SeName = seName });
+        return await GenerateRouteUrlAsync(0, "CMSPageDetails", new { SeName = seName });
     }
 
     /// <summary>
@@ -162,7 +162,7 @@ public static class MenuServiceExtensions
     /// <returns>A task that represents the asynchronous operation</returns>
     public static async Task CreateTopMenuItemAsync(this IMenuService menuService, int storeId)
     {
-        var menuurl = await GenerateRouteUrlAsync(storeId, nameof(CMSRouteProvider.PageSeName), new { SeName = await EngineContext.Current.Resolve<IPageProcessingService>().GetRootSeNameAsync(0) });
+        var menuurl = await GenerateRouteUrlAsync(storeId, "CMSPageDetails", new { SeName = await EngineContext.Current.Resolve<IPageProcessingService>().GetRootSeNameAsync(0) });
         if (string.IsNullOrEmpty(menuurl))
             return;
 
@@ -222,7 +222,7 @@ public static class MenuServiceExtensions
         }
         catch (Exception ex)
         {
-            await logger.WarningAsync($"{nameof(CMSRouteProvider)} route '{routeName}' failed for store {storeId}", ex);
+            await logger.WarningAsync($"{nameof(MenuServiceExtensions)} route '{routeName}' failed for store {storeId}", ex);
             return string.Empty;
         }
     }

@@ -253,8 +253,8 @@ namespace MelveVo.Plugin.Misc.CMSManager.Factories
                 SeName = isRootPage ? "" : rootSeName,
                 Url = isRootPage
                     ? null
-                    : urlHelper.RouteUrl(NopCMSDefaults.RootRouteName, new { rootSeName }),
-                AbsoluteUrl = urlHelper.RouteUrl(NopCMSDefaults.RootRouteName, new { rootSeName }, protocol)
+                    : urlHelper.RouteUrl(CMSManagerDefaults.RootRouteName, new { rootSeName }),
+                AbsoluteUrl = urlHelper.RouteUrl(CMSManagerDefaults.RootRouteName, new { rootSeName }, protocol)
             });
 
             //Grouped Page
@@ -277,8 +277,8 @@ namespace MelveVo.Plugin.Misc.CMSManager.Factories
                     Id = 0,
                     Name = await _localizationService.GetResourceAsync("NopCMS.Default.Breadcrumb.Home"),
                     SeName = "",
-                    Url = urlHelper.RouteUrl(NopRoutingDefaults.RouteName.Common.Home),
-                    AbsoluteUrl = urlHelper.RouteUrl(NopRoutingDefaults.RouteName.Common.Home, null, protocol)
+                    Url = urlHelper.RouteUrl("Homepage"),
+                    AbsoluteUrl = urlHelper.RouteUrl("Homepage", null, protocol)
                 });
             }
 
@@ -347,8 +347,8 @@ namespace MelveVo.Plugin.Misc.CMSManager.Factories
                             Id = 0,
                             Name = await GetRootCrumbNameAsync(),
                             SeName = rootSeName,
-                            Url = urlHelper.RouteUrl(NopCMSDefaults.RootRouteName, new { rootSeName }),
-                            AbsoluteUrl = urlHelper.RouteUrl(NopCMSDefaults.RootRouteName, new { rootSeName }, protocol)
+                            Url = urlHelper.RouteUrl(CMSManagerDefaults.RootRouteName, new { rootSeName }),
+                            AbsoluteUrl = urlHelper.RouteUrl(CMSManagerDefaults.RootRouteName, new { rootSeName }, protocol)
                         });
                     }
 
@@ -361,13 +361,13 @@ namespace MelveVo.Plugin.Misc.CMSManager.Factories
                             Id = displayedPage.Id,
                             Name = await _localizationService.GetLocalizedAsync(displayedPage, x => x.Name),
                             SeName = pageUrl,
-                            AbsoluteUrl = urlHelper.RouteUrl(NopCMSDefaults.RootRouteName, new { rootSeName = pageUrl }, protocol)
+                            AbsoluteUrl = urlHelper.RouteUrl("CMSPageDetails", new { SeName = pageUrl }, protocol)
                         };
 
                         if (page.Id == displayedPage.Id)
                             pageModel.SeName = "";
                         else
-                            pageModel.Url = urlHelper.RouteUrl(NopCMSDefaults.RootRouteName, new { rootSeName = pageUrl });
+                            pageModel.Url = urlHelper.RouteUrl("CMSPageDetails", new { SeName = pageUrl });
 
                         model.Items.Add(pageModel);
                     }
@@ -385,7 +385,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Factories
                                 Name = await _localizationService.GetLocalizedAsync(page, x => x.Name),
                                 SeName = "",
                                 Url = "",
-                                AbsoluteUrl = urlHelper.RouteUrl(NopCMSDefaults.RootRouteName, new { rootSeName = pageUrl }, protocol)
+                                AbsoluteUrl = urlHelper.RouteUrl("CMSPageDetails", new { SeName = pageUrl }, protocol)
                             });
                         }
 
@@ -396,8 +396,8 @@ namespace MelveVo.Plugin.Misc.CMSManager.Factories
                                 Id = 0,
                                 Name = await _localizationService.GetResourceAsync("NopCMS.Default.Breadcrumb.Home"),
                                 SeName = "",
-                                Url = urlHelper.RouteUrl(NopRoutingDefaults.RouteName.Common.Home),
-                                AbsoluteUrl = urlHelper.RouteUrl(NopRoutingDefaults.RouteName.Common.Home, null, protocol)
+                                Url = urlHelper.RouteUrl("Homepage"),
+                                AbsoluteUrl = urlHelper.RouteUrl("Homepage", null, protocol)
                             });
 
                         //Enable the Breadcrumb model
@@ -641,12 +641,12 @@ namespace MelveVo.Plugin.Misc.CMSManager.Factories
             if (string.IsNullOrWhiteSpace(author))
                 author = store.Name;
 
-            var pageUrl = urlHelper.RouteUrl(NopCMSDefaults.RootRouteName, new { rootSeName = model.SeName },
+            var pageUrl = urlHelper.RouteUrl("CMSPageDetails", new { SeName = model.SeName },
                 _webHelper.IsCurrentConnectionSecured() ? Uri.UriSchemeHttps : Uri.UriSchemeHttp);
 
             sb.AppendLine(string.Format("\"brand\": {{ \"@type\": \"Brand\", \"name\": \"{0}\" }},", FixQuotes(author)));
-            sb.AppendLine(string.Format("\"datePublished\": \"{0}\",", FixQuotes(page.CreatedOnUtc.ToString(NopCMSDefaults.JsonLdDateFormat))));
-            sb.AppendLine(string.Format("\"dateModified\": \"{0}\",", FixQuotes(page.UpdatedOnUtc.ToString(NopCMSDefaults.JsonLdDateFormat))));
+            sb.AppendLine(string.Format("\"datePublished\": \"{0}\",", FixQuotes(page.CreatedOnUtc.ToString(CMSManagerDefaults.JsonLdDateFormat))));
+            sb.AppendLine(string.Format("\"dateModified\": \"{0}\",", FixQuotes(page.UpdatedOnUtc.ToString(CMSManagerDefaults.JsonLdDateFormat))));
             sb.AppendLine(string.Format("\"url\": \"{0}\",", pageUrl));
             sb.AppendLine("\"image\": {");
             sb.AppendLine("\"@type\": \"ImageObject\",");
@@ -766,7 +766,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Factories
                 }
                 else //Search results
                 {                    
-                    model.Breadcrumb = await PrepareListingBreadCrumbModelAsync(command.Tag, NopCMSDefaults.RootRouteName,new { rootSeName = model.SeName, tag = command.Tag });
+                    model.Breadcrumb = await PrepareListingBreadCrumbModelAsync(command.Tag, "CMSManagerByTag", new { rootSeName = model.SeName, tag = command.Tag });
 
                 }
 
@@ -815,7 +815,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Factories
 
                     foreach (var groupedModel in model.GroupedPages)
                     {
-                        var childPages = await _pageService.SearchPagesAsync(parentPageIds: new List<int> { groupedModel.Id }, storeId: store.Id, customer: customer, pageIndex: 0, pageSize: 1);
+                        var childPages = await _pageService.SearchPagesAsync(pageGroupIds: new List<int> { groupedModel.Id }, storeId: store.Id, customer: customer, pageIndex: 0, pageSize: 1);
                         groupedModel.NumberOfPages = childPages.TotalCount;
                     }
                 }
@@ -846,7 +846,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Factories
                     else
                         parentPagess.Add(page.Id);
 
-                    pages = await _pageService.SearchPagesAsync(parentPageIds: parentPagess, storeId: storeId,
+                    pages = await _pageService.SearchPagesAsync(pageGroupIds: parentPagess, storeId: storeId,
                         languageId: (await _workContext.GetWorkingLanguageAsync()).Id,
                         customer: customer,
                         pageIndex: command.PageNumber - 1,

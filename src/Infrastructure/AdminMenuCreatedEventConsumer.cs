@@ -1,4 +1,4 @@
-using MelveVo.Plugin.Misc.CMSManager.Components.Widgets;
+using MelveVo.Plugin.Misc.CMSManager.Security;
 using Nop.Services.Events;
 using Nop.Services.Localization;
 using Nop.Services.Security;
@@ -35,7 +35,7 @@ public class AdminMenuCreatedEventConsumer : IConsumer<AdminMenuCreatedEvent>
         if (eventMessage.RootMenuItem == null)
             return;
 
-        if(!await _permissionService.AuthorizeAsync("ZENDATRA.CMSManager"))
+        if(!await _permissionService.AuthorizeAsync(CMSManagerPermission.PLUGIN_MANAGE))
             return;
 
         var menuItem = eventMessage.RootMenuItem;
@@ -54,7 +54,7 @@ public class AdminMenuCreatedEventConsumer : IConsumer<AdminMenuCreatedEvent>
 
         var pluginMenuItem = new AdminMenuItem
         {
-            Title = await _localizationService.GetResourceAsync("Plugins.MelveVo.NopFAQ.Admin.Menu.Header"),
+            Title = await _localizationService.GetResourceAsync("Plugins.MelveVo.CMSManager.Admin.Menu.Header"),
             Visible = true,
             SystemName = "ZENDATRA.CMSManager",
             IconClass = "fas fa-dot-circle",
@@ -65,38 +65,38 @@ public class AdminMenuCreatedEventConsumer : IConsumer<AdminMenuCreatedEvent>
 
         pluginMenuItem.ChildNodes.Add(new AdminMenuItem
         {
-            Title = await _localizationService.GetResourceAsync("Plugins.MelveVo.NopFAQ.Admin.Menu.DLL"),
-            Url = "/admin/NopFAQ/List",
+            Title = await _localizationService.GetResourceAsync("Plugins.MelveVo.CMSManager.Admin.Menu.Pages"),
+            Url = "/Admin/CMSPageAdmin/List",
             Visible = true,
-            SystemName = "ZENDATRA.NopFAQ.NopFAQ",
+            SystemName = "ZENDATRA.CMSManager.Pages",
             IconClass = "far fa-dot-circle"
         });
 
 
         pluginMenuItem.ChildNodes.Add(new AdminMenuItem
         {
-            Title = await _localizationService.GetResourceAsync("Plugins.MelveVo.NopFAQ.Admin.Menu.Item"),
-            Url = "/admin/NopFAQItem/List",
+            Title = await _localizationService.GetResourceAsync("Plugins.MelveVo.CMSManager.Admin.Menu.Templates"),
+            Url = "/Admin/CMSPageTemplate/List",
             Visible = true,
-            SystemName = "ZENDATRA.NopFAQ.NopFAQItem",
+            SystemName = "ZENDATRA.CMSManager.Templates",
             IconClass = "far fa-dot-circle"
         });
 
         pluginMenuItem.ChildNodes.Add(new AdminMenuItem
         {
-            Title = await _localizationService.GetResourceAsync("Plugins.MelveVo.NopFAQ.Admin.Menu.Dashboard"),
-            Url = "/admin/NopFAQDash/List",
+            Title = await _localizationService.GetResourceAsync("Plugins.MelveVo.CMSManager.Admin.Menu.Comments"),
+            Url = "/Admin/CMSPageCommentAdmin/List",
             Visible = true,
-            SystemName = "ZENDATRA.NopFAQ.NopFAQDash",
+            SystemName = "ZENDATRA.CMSManager.Comments",
             IconClass = "far fa-dot-circle"
         });
 
         pluginMenuItem.ChildNodes.Add(new AdminMenuItem
         {
-            Title = await _localizationService.GetResourceAsync("Plugins.MelveVo.NopFAQ.Admin.Menu.Log"),
-            Url = "/admin/Log/List",
+            Title = await _localizationService.GetResourceAsync("Plugins.MelveVo.CMSManager.Admin.Menu.Configure"),
+            Url = "/Admin/CMSManagerSettings/Configure",
             Visible = true,
-            SystemName = "ZENDATRA.NopFAQ.Log",
+            SystemName = "ZENDATRA.CMSManager.Configure",
             IconClass = "far fa-dot-circle"
         });
 

@@ -24,6 +24,6 @@ public class CMSRootSeNameRouteConstraint : IRouteConstraint
 
         var urlRecord = _urlRecordService.GetBySlugAsync(slug).GetAwaiter().GetResult();
 
-        return urlRecord != null && string.Equals(urlRecord.EntityName, PageService.EntityName, StringComparison.InvariantCultureIgnoreCase);
+        return urlRecord != null && string.Equals(urlRecord.EntityName, CMSManagerDefaults.EntityName, StringComparison.InvariantCultureIgnoreCase);
     }
 }

@@ -7,7 +7,7 @@ public class PluginPermissionConfigManager : IPermissionConfigManager
 {
     public IList<PermissionConfig> AllConfigs => new List<PermissionConfig>
         {
-            new PermissionConfig("ZENDATRA.CMSManager",
+            new PermissionConfig(CMSManagerPermission.PLUGIN_MANAGE,
                 "Full access",
                 "MelveVo CMSManager Full access plugin permission",
                 new[] { NopCustomerDefaults.AdministratorsRoleName })

@@ -361,7 +361,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Services
 
             query = query.Where(c => c.Published
                 && !c.Deleted
-                && c.PageTypeId == (int)PageType.ProductPage);
+                && c.PageTypeId == (int)PageType.SimplePage);
 
             query = from c in query
                     join pp in _pageProductRepository.Table on c.Id equals pp.PageId
@@ -389,7 +389,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Services
 
                     query = query.Where(c => c.Published
                         && !c.Deleted
-                        && c.PageTypeId == (int)PageType.ProductPage);
+                        && c.PageTypeId == (int)PageType.SimplePage);
 
                     query = await PreparePagesQueryAsync(query, storeId, customer);
 
@@ -419,7 +419,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Services
 
                     query = query.Where(c => c.Published
                         && !c.Deleted
-                        && c.PageTypeId == (int)PageType.ProductPage);
+                        && c.PageTypeId == (int)PageType.SimplePage);
 
                     query = await PreparePagesQueryAsync(query, storeId, customer);
 

@@ -10,11 +10,13 @@ using Nop.Services.Messages;
 using Nop.Services.Seo;
 using Nop.Web.Areas.Admin.Controllers;
 using Nop.Web.Areas.Admin.Infrastructure.Mapper.Extensions;
+using Nop.Web.Framework.Mvc.Filters;
 
 namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
 {
     public partial class CMSManagerSettingsController : BaseAdminController
     {
+        [CheckPermission("MelveVo.CMSManager")]
         public async Task<IActionResult> Configure()
         {
             await InstallLocaleResources.UpdateAsync();
@@ -25,8 +27,14 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
 
             model.ActiveStoreScopeConfiguration = storeScope;
 
-            await AddLocalesAsync(_localizationService, model.Locales, (locale, languageId) =>
+            await AddLocalesAsync(_languageService, model.Locales, async (locale, languageId) =>
             {
+                locale.RootPageTitle = await _localizationService.GetLocalizedSettingAsync(pluginSettings, x => x.RootPageTitle, languageId, 0, false, false);
+                locale.RootPageDescription = await _localizationService.GetLocalizedSettingAsync(pluginSettings, x => x.RootPageDescription, languageId, 0, false, false);
+                locale.RootPageMetaKeywords = await _localizationService.GetLocalizedSettingAsync(pluginSettings, x => x.RootPageMetaKeywords, languageId, 0, false, false);
+                locale.RootPageMetaDescription = await _localizationService.GetLocalizedSettingAsync(pluginSettings, x => x.RootPageMetaDescription, languageId, 0, false, false);
+                locale.RootPageMetaTitle = await _localizationService.GetLocalizedSettingAsync(pluginSettings, x => x.RootPageMetaTitle, languageId, 0, false, false);
+                locale.RootSeName = await _urlRecordService.GetSeNameAsync(CMSManagerDefaults.RootEntityId, CMSManagerDefaults.EntityName, languageId, false, false);
             });
 
             model.RootSeName = await _urlRecordService.GetSeNameAsync(CMSManagerDefaults.RootEntityId, CMSManagerDefaults.EntityName, 0, true, false);
@@ -60,9 +68,9 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
                 model.NotifyAboutNewBlogComments_OverrideForStore = await _settingService.SettingExistsAsync(pluginSettings, x => x.NotifyAboutNewBlogComments, storeScope);
             }
 
-            model.LicenseStatus = await _worker.GetLicenseStatusAsync();
-            model.StoreUrl = await _worker.GetStoreUrlAsync();
-            model.TrialPeriodEnd = _worker.GetTrialPeriodEnd();
+            model.LicenseStatus = await _testDataPlugin.GetLicenseStatusAsync();
+            model.StoreUrl = await _testDataPlugin.GetStoreUrlAsync();
+            model.TrialPeriodEnd = _testDataPlugin.GetTrialPeriodEnd();
             var topMenuItem = await _menuService.GetTopMenuItemAsync(storeScope);
             if (topMenuItem != null)
                 model.TopMenuItemId = topMenuItem.Id;

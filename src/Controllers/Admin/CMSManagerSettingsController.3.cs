@@ -10,6 +10,7 @@ using Nop.Services.Messages;
 using Nop.Web.Areas.Admin.Controllers;
 using Nop.Web.Areas.Admin.Infrastructure.Cache;
 using Nop.Web.Areas.Admin.Infrastructure.Mapper.Extensions;
+using Nop.Web.Framework.Mvc.Filters;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.ModelBinding;
 using System;
@@ -18,6 +19,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
 {
     public partial class CMSManagerSettingsController : BaseAdminController
     {
+        [CheckPermission("MelveVo.CMSManager")]
         [HttpPost]
         public async Task<IActionResult> Configure(ConfigureModel model)
         {
@@ -25,7 +27,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
             {
                 int storeScope = await _storeContext.GetActiveStoreScopeConfigurationAsync();
                 CMSManagerSettings selectedCMSs = await _settingService.LoadSettingAsync<CMSManagerSettings>(storeScope);
-                string oldRootSeName = await _rootSeNameService.GetRootSeNameAsync(0);
+                string oldRootSeName = await _pageProcessingService.GetRootSeNameAsync(0);
                 selectedCMSs = model.ToSettings(selectedCMSs);
                 if (selectedCMSs.PageSize <= 0) selectedCMSs.PageSize = 10;
                 if (selectedCMSs.ThumbPictureSize <= 0) selectedCMSs.ThumbPictureSize = 187;
@@ -62,7 +64,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
                 await _settingService.SaveSettingOverridablePerStoreAsync(selectedCMSs, (CMSManagerSettings x) => x.AllowNotRegisteredUsersToLeaveComments, model.AllowNotRegisteredUsersToLeaveComments_OverrideForStore, storeScope, clearCache: false);
                 await _settingService.SaveSettingOverridablePerStoreAsync(selectedCMSs, (CMSManagerSettings x) => x.NotifyAboutNewBlogComments, model.NotifyAboutNewBlogComments_OverrideForStore, storeScope, clearCache: false);
                 await _settingService.ClearCacheAsync();
-                string newRootSeName = await _rootSeNameService.SaveRootSeNameAsync(model.RootSeName, 0);
+                string newRootSeName = await _pageProcessingService.SaveRootSeNameAsync(model.RootSeName, 0);
                 foreach (var locale in model.Locales)
                 {
                     await _localizationService.SaveLocalizedSettingAsync(selectedCMSs, (CMSManagerSettings x) => x.RootPageTitle, locale.LanguageId, locale.RootPageTitle);
@@ -70,7 +72,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
                     await _localizationService.SaveLocalizedSettingAsync(selectedCMSs, (CMSManagerSettings x) => x.RootPageMetaKeywords, locale.LanguageId, locale.RootPageMetaKeywords);
                     await _localizationService.SaveLocalizedSettingAsync(selectedCMSs, (CMSManagerSettings x) => x.RootPageMetaDescription, locale.LanguageId, locale.RootPageMetaDescription);
                     await _localizationService.SaveLocalizedSettingAsync(selectedCMSs, (CMSManagerSettings x) => x.RootPageMetaTitle, locale.LanguageId, locale.RootPageMetaTitle);
-                    await _rootSeNameService.SaveRootSeNameAsync(locale.RootSeName, locale.LanguageId);
+                    await _pageProcessingService.SaveRootSeNameAsync(locale.RootSeName, locale.LanguageId);
                 }
                 if (!model.IncludeInTopMenu)
                 {
@@ -87,7 +89,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
                         MenuItem menuItem = await _menuService.GetTopMenuItemBySeNameAsync(storeScope, oldRootSeName);
                         if (menuItem != null)
                         {
-                            string url = ReplaceRootSeNameInUrl(menuItem.Url, oldRootSeName, newRootSeName);
+                            string url = NewUrlFromOldWithPageReplacement(menuItem.Url, oldRootSeName, newRootSeName);
                             if (!string.Equals(url, menuItem.Url, StringComparison.Ordinal))
                             {
                                 menuItem.Url = url;
@@ -103,12 +105,11 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
                     if (createTopMenuItem) await _menuService.CreateTopMenuItemAsync(storeScope);
                 }
                 await EngineContext.Current.Resolve<IStaticCacheManager>().RemoveByPrefixAsync(NopModelCacheDefaults.MenuPrefix);
-                await _routeRegister.RefreshRegisterAsync();
                 if (!string.IsNullOrWhiteSpace(model.RootSeName) && !string.Equals(model.RootSeName.Trim(), newRootSeName, StringComparison.InvariantCultureIgnoreCase))
                 {
                     string format = await _localizationService.GetResourceAsync("CMSManager.Configuration.Info.UpdateMenuRootSeNameUnchanged");
                     string errorMessage = string.Format(format, model.RootSeName.Trim(), newRootSeName);
-                    AddErrorNotification(errorMessage, true);
+                    ErrorNotification(errorMessage, true);
                 }
             }
             else
@@ -117,12 +118,12 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
                 {
                     foreach (ModelError error in modelState.Errors)
                     {
-                        AddErrorNotification(error.ErrorMessage, true);
+                        ErrorNotification(error.ErrorMessage, true);
                     }
                 }
             }
             string savedMessage = await _localizationService.GetResourceAsync("CMSManager.Configuration.Saved");
-            AddSuccessNotification(savedMessage, true);
+            SuccessNotification(savedMessage, true);
             return await Configure();
         }
     }

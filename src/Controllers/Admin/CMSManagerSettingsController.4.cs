@@ -12,11 +12,9 @@ using Microsoft.AspNetCore.Http.Features;
 using Nop.Core;
 using Nop.Services.Messages;
 using MelveVo.Plugin.Misc.CMSManager.Models.Admin;
-using MelveVo.Plugin.Misc.CMSManager.Services.FileManager;
 using MelveVo.Plugin.Misc.CMSManager.Helpers;
 using Nop.Web.Framework.Mvc.Filters;
 using MelveVo.Plugin.Misc.CMSManager.Domain;
-using MelveVo.Plugin.Misc.CMSManager.Services.Services;
 using System.Text.Json;
 using MelveVo.Plugin.Misc.CMSManager.Extensions;
 using Nop.Services.Seo;
@@ -27,7 +25,6 @@ using FluentValidation.Validators;
 using Nop.Services.Catalog;
 using Nop.Data;
 using MelveVo.Plugin.Misc.CMSManager.Models;
-using MelveVo.Plugin.Misc.CMSManager.Services.Models;
 
 namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin;
 
@@ -47,7 +44,7 @@ public partial class CMSManagerSettingsController : BaseAdminController
                 PageTemplateId = pageTemplateId
             };
 
-            await _CMSManagerService.InsertPageAsync(model);
+            await _pageService.InsertPageAsync(model);
 
             if (name == "")
                 name = "Grouped Pages";

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using AutoMapper;
 using MelveVo.Plugin.Misc.CMSManager.Domain;
 using MelveVo.Plugin.Misc.CMSManager.Helpers;
-using MelveVo.Plugin.Misc.CMSManager.Infrastructure.ScopeMarks;
+using MelveVo.Plugin.Misc.CMSManager.Infrastructure.Cache;
 using MelveVo.Plugin.Misc.CMSManager.Models;
 using MelveVo.Plugin.Misc.CMSManager.Services;
 using Microsoft.AspNetCore.Mvc;
@@ -118,24 +118,24 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
                     break;
             }
 
-            var wideTemplate = _cmsPageTemplateRepository.Table.FirstOrDefault(x => x.PageTypeId == (int)PageType.SimplePage);
-            var template = _cmsPageTemplateRepository.Table.FirstOrDefault(x => x.PageTypeId == (int)PageType.PageGroup);
+            var wideTemplate = _pageTemplateRepository.Table.FirstOrDefault(x => x.PageTypeId == (int)PageType.SimplePage);
+            var template = _pageTemplateRepository.Table.FirstOrDefault(x => x.PageTypeId == (int)PageType.GroupedPage);
             var _pictureService = EngineContext.Current.Resolve<IPictureService>();
 
             var importFolderName = EngineContext.Current.Resolve<INopFileProvider>().MapPath(PluginLog.Folder + "/cmsmanager_wrc");
             int page_1_img_id = 0;
 
-            await GetPageGroup("", template.Id, 0);
-            var rootGroup = await GetPageGroup("", template.Id, 0);
-            await GetPageGroup("", template.Id, 0);
-            await GetPageGroup("", template.Id, 0);
-            await GetPageGroup("", template.Id, 0);
-            await GetPageGroup("", template.Id, rootGroup.Id);
-            var groupParent = await GetPageGroup("", template.Id, rootGroup.Id);
-            var secondGroupParent = await GetPageGroup("", template.Id, rootGroup.Id);
-            var groupRu = await GetPageGroup("", template.Id, groupParent.Id);
-            var groupFooterRu = await GetPageGroup("", template.Id, groupParent.Id);
-            await GetPageGroup("", template.Id, secondGroupParent.Id);
+            await CreateGroupedPageAsync("", 0, template.Id);
+            var rootGroup = await CreateGroupedPageAsync("", 0, template.Id);
+            await CreateGroupedPageAsync("", 0, template.Id);
+            await CreateGroupedPageAsync("", 0, template.Id);
+            await CreateGroupedPageAsync("", 0, template.Id);
+            await CreateGroupedPageAsync("", rootGroup.Id, template.Id);
+            var groupParent = await CreateGroupedPageAsync("", rootGroup.Id, template.Id);
+            var secondGroupParent = await CreateGroupedPageAsync("", rootGroup.Id, template.Id);
+            var groupRu = await CreateGroupedPageAsync("", groupParent.Id, template.Id);
+            var groupFooterRu = await CreateGroupedPageAsync("", groupParent.Id, template.Id);
+            await CreateGroupedPageAsync("", secondGroupParent.Id, template.Id);
 
             var cmsPages = new List<CMSPage>();
 
@@ -167,15 +167,15 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
             };
             ruPage1.FullDescription = @"We transform the legal aspect into a reliable mechanism for your business development and protect your interests at every stage of foreign economic activity.<br/><br/>We advise on the search for a foreign counterparty, provide due diligence of potential partners, and verify the reliability of foreign counterparties in the relevant jurisdiction.<br/><br/>We have sufficient expertise in contractual work for international and foreign economic activities, including the drafting and adaptation of contracts of any type and structure. We provide consulting regarding the choice of law, choice of jurisdiction, and specifics of international contracts with the participation of non-residents.<br/><br/>We help optimize the structure of foreign economic activity, draft and verify contracts, in particular, subcontracts, licenses, franchises, distribution agreements, EDI agreements, and others.<br/><br/>We take responsibility and carefully control the progress of contract execution to achieve the client's goals.<br/><br/>We take measures to regulate legal relations with counterparties regarding intellectual property.<br/><br/>We ensure the protection of our clients' interests in the following matters:<br/><ul><li><p>International contractual work, application of foreign law;</p></li><li><p>Customs issues, customs legislation;</p></li><li><p>Foreign investments from an international and Russian perspective, special treatment in the Russian Federation, greenfield and brownfield investments;</p></li><li><p>Issues related to the export and import of capital from the Russian Federation;</p></li><li><p>Issues related to the export of certain types of goods, technologies, and works from the Russian Federation;</p></li><li><p>Tax issues related to the export and import of goods and works, including the state of black and gray zones, tax optimization schemes;</p></li><li><p>Intellectual property and rights to the results of intellectual activity, acquisition of rights to intellectual property from foreign persons;</p></li><li><p>Specifics of bankruptcy of foreign counterparties, obtaining recognition of foreign bankruptcy procedures in the RF;</p></li><li><p>Issues of risk insurance in foreign economic activity;</p></li><li><p>Security agreement in international legal theory and practice;</p></li><li><p>Use of damage compensation compulsory auction mechanism (Section VII of Federal Law No. 229).</p></li></ul>";
 
-            await _cmsPageService.InsertPageAsync(ruPage1);
+            await _pageService.InsertPageAsync(ruPage1);
             cmsPages.Add(ruPage1);
-            await _cmsPageService.InsertPageGroupAsync(new CMSPageGroup() { PageId = ruPage1.Id, GroupId = groupRu.Id, DisplayOrder = 1 });
-            await _cmsPageService.InsertPageGroupAsync(new CMSPageGroup() { PageId = ruPage1.Id, GroupId = groupFooterRu.Id, DisplayOrder = 1 });
+            await _pageService.InsertPageGroupAsync(new CMSPageGroup() { PageId = ruPage1.Id, GroupId = groupRu.Id, DisplayOrder = 1 });
+            await _pageService.InsertPageGroupAsync(new CMSPageGroup() { PageId = ruPage1.Id, GroupId = groupFooterRu.Id, DisplayOrder = 1 });
 
-            await _cmsPageService.InsertPageProductAsync(new CMSPageProduct() { ProductId = productId1, PageId = ruPage1.Id, DisplayOrder = 1 });
-            await _cmsPageService.InsertPageProductAsync(new CMSPageProduct() { ProductId = productId2, PageId = ruPage1.Id, DisplayOrder = 1 });
+            await _pageService.InsertPageProductAsync(new CMSPageProduct() { ProductId = productId1, PageId = ruPage1.Id, DisplayOrder = 1 });
+            await _pageService.InsertPageProductAsync(new CMSPageProduct() { ProductId = productId2, PageId = ruPage1.Id, DisplayOrder = 1 });
 
-            await _cmsPageService.InsertPageCategoryAsync(new CMSPageCategory() { CategoryId = categoryId1, PageId = ruPage1.Id, DisplayOrder = 1 });
+            await _pageService.InsertPageCategoryAsync(new CMSPageCategory() { CategoryId = categoryId1, PageId = ruPage1.Id, DisplayOrder = 1 });
 
             int p2Img_id = 0;
             try
@@ -206,14 +206,14 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
             };
             enPage1.FullDescription = @"We transform the legal aspect into a reliable mechanism for your business development and protect your interests at every stage of foreign economic activity.<br/><br/>We advise on the search for a foreign counterparty, provide due diligence of potential partners, and verify the reliability of foreign counterparties in the relevant jurisdiction.<br/><br/>We have sufficient expertise in contractual work for international and foreign economic activities, including the drafting and adaptation of contracts of any type and structure. We provide consulting regarding the choice of law, choice of jurisdiction, and specifics of international contracts with the participation of non-residents.<br/><br/>We help optimize the structure of foreign economic activity, draft and verify contracts, in particular, subcontracts, licenses, franchises, distribution agreements, EDI agreements, and others.<br/><br/>We take responsibility and carefully control the progress of contract execution to achieve the client's goals.<br/><br/>We take measures to regulate legal relations with counterparties regarding intellectual property.<br/><br/>We ensure the protection of our clients' interests in the following matters:<br/><ul><li><p>International contractual work, application of foreign law;</p></li><li><p>Customs issues, customs legislation;</p></li><li><p>Foreign investments from an international and Russian perspective, special treatment in the Russian Federation, greenfield and brownfield investments;</p></li><li><p>Issues related to the export and import of capital from the Russian Federation;</p></li><li><p>Issues related to the export of certain types of goods, technologies, and works from the Russian Federation;</p></li><li><p>Tax issues related to the export and import of goods and works, including the state of black and gray zones, tax optimization schemes;</p></li><li><p>Intellectual property and rights to the results of intellectual activity, acquisition of rights to intellectual property from foreign persons;</p></li><li><p>Specifics of bankruptcy of foreign counterparties, obtaining recognition of foreign bankruptcy procedures in the RF;</p></li><li><p>Issues of risk insurance in foreign economic activity;</p></li><li><p>Security agreement in international legal theory and practice;</p></li><li><p>Use of damage compensation compulsory auction mechanism (Section VII of Federal Law No. 229).</p></li></ul>";
 
-            await _cmsPageService.InsertPageAsync(enPage1);
+            await _pageService.InsertPageAsync(enPage1);
             cmsPages.Add(enPage1);
-            await _cmsPageService.InsertPageGroupAsync(new CMSPageGroup() { PageId = enPage1.Id, GroupId = groupRu.Id, DisplayOrder = 0 });
+            await _pageService.InsertPageGroupAsync(new CMSPageGroup() { PageId = enPage1.Id, GroupId = groupRu.Id, DisplayOrder = 0 });
 
-            await _cmsPageService.InsertPageProductAsync(new CMSPageProduct() { ProductId = productId2, PageId = enPage1.Id, DisplayOrder = 1 });
-            await _cmsPageService.InsertPageProductAsync(new CMSPageProduct() { ProductId = productId3, PageId = enPage1.Id, DisplayOrder = 1 });
+            await _pageService.InsertPageProductAsync(new CMSPageProduct() { ProductId = productId2, PageId = enPage1.Id, DisplayOrder = 1 });
+            await _pageService.InsertPageProductAsync(new CMSPageProduct() { ProductId = productId3, PageId = enPage1.Id, DisplayOrder = 1 });
 
-            await _cmsPageService.InsertPageCategoryAsync(new CMSPageCategory() { CategoryId = categoryId2, PageId = enPage1.Id, DisplayOrder = 1 });
+            await _pageService.InsertPageCategoryAsync(new CMSPageCategory() { CategoryId = categoryId2, PageId = enPage1.Id, DisplayOrder = 1 });
 
             int page_2_img_id = 0;
             try
@@ -244,18 +244,18 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
             };
             xmlRu.FullDescription = @"Решить требования специального законодательства, защитить своих контрагентов от ущерба, а себя от репутационных рисков, поможет тщательная проработка договоров юристами нашей компании.<br/><br/>Назовем основные нюансы в работе с представительскими соглашениями в РФ:<br/><ul><li><p>необходимо учитывать, что ГК РФ специальных норм для делового агентирования не содержит и по сути это классический агентский договор – есть принципал и агент;</p></li><li><p>агенту необходимо обеспечивать проведение переговоров и подписание контрактов с потенциальными клиентами принципала. Если договор состоялся, ему полагается вознаграждение;</p></li><li><p>агент может выполнять и дополнительные действия – к примеру, изучать и отслеживать поведение конкурентов на рынке, распространять рекламу и рекламные материалы, информировать клиентов принципала о новых товарах, даже проводить презентации и дегустации.</p></li></ul><br/>Наши адвокаты помогут составить договор вашим потенциальным и действительным зарубежным партнерам – как на русском языке, так и на языке клиентов. Другими словами, мы способны обеспечить юридическое сопровождение вашего бизнеса в иностранной юрисдикции.";
 
-            await _cmsPageService.InsertPageAsync(xmlRu);
+            await _pageService.InsertPageAsync(xmlRu);
             cmsPages.Add(xmlRu);
-            await _cmsPageService.InsertPageGroupAsync(new CMSPageGroup() { PageId = xmlRu.Id, GroupId = groupRu.Id, DisplayOrder = 1 });
+            await _pageService.InsertPageGroupAsync(new CMSPageGroup() { PageId = xmlRu.Id, GroupId = groupRu.Id, DisplayOrder = 1 });
 
-            await _cmsPageService.InsertPageProductAsync(new CMSPageProduct() { ProductId = productId4, PageId = xmlRu.Id, DisplayOrder = 1 });
+            await _pageService.InsertPageProductAsync(new CMSPageProduct() { ProductId = productId4, PageId = xmlRu.Id, DisplayOrder = 1 });
 
             foreach (var item in cmsPages)
             {
                 var urlRecord = new UrlRecord()
                 {
                     EntityId = item.Id,
-                    EntityName = "CMSPages",
+                    EntityName = nameof(CMSPage),
                     LanguageId = 0,
                     IsActive = true,
                     Slug = await _urlRecordService.ValidateSeNameAsync(item, "", item.Name, true)
@@ -264,7 +264,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
                 await _urlRecordRepository.InsertAsync(urlRecord);
             }
 
-            await EngineContext.Current.Resolve<IStaticCacheManager>().RemoveByPrefixAsync(CmsManagerCacheKey.CMSMANAGER_ALL_PREFIX);
+            await EngineContext.Current.Resolve<IStaticCacheManager>().RemoveByPrefixAsync(ModelCacheEventConsumer.CMSManager_Pattern_PrefixCacheKey);
 
             return RedirectToAction("Configure", "CMSManagerSettings", new { area = AreaNames.ADMIN });
         }

@@ -21,12 +21,12 @@ public partial class CMSManagerSettingsController : BaseAdminController
     private async Task LogMessageAsync(string message)
     {
         if (_showDebugInfo)
-            await _logService.LogMessageAsync(message);
+            await _allaVex.LogMessageAsync(message);
     }
 
     private async Task CheckLicenceAsync()
     {
-        var message = await _cmsManagerLicenceService.GetMessageAboutLicenceAsync();
+        var message = await _testDataPlugin.GetMessageAboutLicenceAsync();
 
         // A null or empty message means no licence problem, so no error notification is shown.
         if (!string.IsNullOrEmpty(message))

@@ -209,7 +209,7 @@ public class CMSPageAdminController : BaseAdminController
     {
         //prepare model
         var model = new PageModel { PageTypeId = 5, IncludeInSitemap = true, DateUtc = DateTime.UtcNow };
-        model = await _pageModelFactory.PreparePageModelAsync(model, null);
+        model = await _pageModelFactory.PreparePageModelAsync(model, null, false);
         await PreparePosibleLicense();
         return View(GetViewPath("Create"), model);
     }
@@ -228,12 +228,11 @@ public class CMSPageAdminController : BaseAdminController
             
             if (!isRegisted)
             {
-                var pages = await _pageService.GetAllPagesAsync(pageGroupId: 0, pageTypeId: 0, pageGroupTypeId: 0,
+                var pages = await _pageService.GetAllPagesAsync(groupPageId: 0, pageTypeId: 0, parentPageId: 0,
                     productId: 0,
                         categoryId: 0,
                         manufacturerId: 0,
-                        pageId: 0,
-                        overridePublished: true);
+                        showHidden: true);
                 countPages = pages.Count();
             }
             if (isRegisted || countPages < 25 )
@@ -282,7 +281,7 @@ public class CMSPageAdminController : BaseAdminController
                 ErrorNotification(await _localizationService.GetResourceAsync("Plugins.CMS.LimitO 25.Error"));
             }
         }
-        model = await _pageModelFactory.PreparePageModelAsync(model, null);
+        model = await _pageModelFactory.PreparePageModelAsync(model, null, true);
 
         return View(GetViewPath("Create"), model);
     }
@@ -319,7 +318,7 @@ public class CMSPageAdminController : BaseAdminController
 
         //prepare model
         var model = page.ToModel<PageModel>();
-        model = await _pageModelFactory.PreparePageModelAsync(model, page);
+        model = await _pageModelFactory.PreparePageModelAsync(model, page, false);
         await PreparePosibleLicense();
 
         return View(GetViewPath("Edit"), model);
@@ -394,7 +393,7 @@ public class CMSPageAdminController : BaseAdminController
 
             return continueEditing ? RedirectToAction("Edit", new { id = page.Id }) : RedirectToAction("List");
         }
-        model = await _pageModelFactory.PreparePageModelAsync(model, page);
+        model = await _pageModelFactory.PreparePageModelAsync(model, page, true);
 
         return View(GetViewPath("Edit"), model);
     }

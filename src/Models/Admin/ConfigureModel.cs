@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using MelveVo.Plugin.Misc.CMSManager.Models.Enums;
 using Nop.Web.Framework.Models;
 using Nop.Web.Framework.Mvc.ModelBinding;
 

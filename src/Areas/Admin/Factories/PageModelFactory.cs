@@ -716,9 +716,15 @@ public class PageModelFactory : IPageModelFactory
         ArgumentNullException.ThrowIfNull(searchModel);
 
 
+        var productId = 0;
         var categoryId = 0;
         var manufacturerId = 0;
         var groupedPageId = 0;
+
+        if (searchModel.EntityGroup.Equals("product", StringComparison.InvariantCultureIgnoreCase))
+        {
+            productId = searchModel.EntityId;
+        }
 
         if (searchModel.EntityGroup.Equals("manufacturer", StringComparison.InvariantCultureIgnoreCase))
         {
@@ -735,14 +741,14 @@ public class PageModelFactory : IPageModelFactory
             groupedPageId = searchModel.EntityId;
         }
 
-        if (categoryId == 0 && manufacturerId == 0 && groupedPageId == 0)
+        if (productId == 0 && categoryId == 0 && manufacturerId == 0 && groupedPageId == 0)
         {
             return new PageListModel();   
         }
 
         //get simple pages
-        var pages = await _pageService.GetAllPagesAsync("", 0, 0, 0, manufacturerId, categoryId, groupedPageId,
-            searchModel.Page - 1, searchModel.PageSize, 0, null, true);
+        var pages = await _pageService.GetAllPagesAsync(groupPageId: groupedPageId, productId: productId, categoryId: categoryId, manufacturerId: manufacturerId,
+            pageIndex: searchModel.Page - 1, pageSize: searchModel.PageSize, showHidden: true);
 
         var allGroupedPages = await _pageService.GetAllPagesAsync("", 10, 0, 0, 0, 0, 0,
             0, int.MaxValue - 1, 0, null, true);

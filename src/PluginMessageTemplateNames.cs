@@ -1,0 +1,9 @@
+namespace MelveVo.Plugin.Misc.CMSManager;
+
+/// <summary>
+/// Represents the names of the message templates of the plugin
+/// </summary>
+public static class PluginMessageTemplateNames
+{
+    public const string ContentNoFound = "CMSManager.ContentNotFound";
+}
