@@ -36,7 +36,7 @@ public class TestDataPlugin
     #region Utilities
 
     /// <summary>
-    /// Asks the licence server (CMSManager:LicenceServerUrl); true only for a success answer {"accepted": true}
+    /// Asks the licence server (CMSManager:LicenceServerUrl); true only when it answers "Registered"
     /// </summary>
     /// <param name="action">"check" or "renew"</param>
     private async Task<bool> AskLicenceServerAsync(string action)
@@ -51,10 +51,11 @@ public class TestDataPlugin
             });
             _debug.Add($"{action}-{(int)response.StatusCode}");
 
-            if (response.IsSuccessStatusCode && IsAccepted(await response.Content.ReadAsStringAsync()))
+            var (accepted, error) = ReadAnswer(await response.Content.ReadAsStringAsync());
+            if (response.IsSuccessStatusCode && accepted)
                 return true;
 
-            _errors.Add($"The licence server refused the request (HTTP {(int)response.StatusCode}).");
+            _errors.Add(error ?? $"The licence server refused the request (HTTP {(int)response.StatusCode}).");
         }
         catch (Exception ex)
         {
@@ -65,17 +66,27 @@ public class TestDataPlugin
         return false;
     }
 
-    private static bool IsAccepted(string body)
+    /// <summary>
+    /// Reads the answer {"Status": "Registered" | "Refused", "Error": "..."} of the licence server
+    /// </summary>
+    private static (bool accepted, string error) ReadAnswer(string body)
     {
         try
         {
             using var json = JsonDocument.Parse(body);
-            return json.RootElement.ValueKind == JsonValueKind.Object &&
-                json.RootElement.TryGetProperty("accepted", out var accepted) && accepted.ValueKind == JsonValueKind.True;
+            var root = json.RootElement;
+            if (root.ValueKind != JsonValueKind.Object)
+                return (false, null);
+
+            var accepted = root.TryGetProperty("Status", out var status) && status.ValueKind == JsonValueKind.String &&
+                string.Equals(status.GetString(), nameof(LicenseStatus.Registered), StringComparison.OrdinalIgnoreCase);
+            var error = root.TryGetProperty("Error", out var message) && message.ValueKind == JsonValueKind.String ? message.GetString() : null;
+
+            return (accepted, error);
         }
         catch (JsonException)
         {
-            return false;
+            return (false, null);
         }
     }
 

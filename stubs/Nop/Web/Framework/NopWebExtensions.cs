@@ -10,6 +10,8 @@ using Nop.Web.Framework.Mvc.Routing;
 using Nop.Web.Framework.Themes;
 using Nop.Web.Framework.Validators;
 
+#pragma warning disable ASPDEPR006
+
 namespace Nop.Web.Framework;
 
 public static class NopWebExtensions
