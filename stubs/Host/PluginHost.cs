@@ -60,7 +60,10 @@ public class PluginHost
         if (await GetInstalledVersionAsync() is null)
             await InstallAsync();
         else
+        {
+            Descriptor.Installed = true;
             MigrationManager.ApplyUpMigrations(Assembly, _connectionString, MigrationProcessType.Update);
+        }
     }
 
     public async Task<string> GetInstalledVersionAsync() =>

@@ -1,5 +1,8 @@
 // Stand-in for nopCommerce 4.90 (served by no package registry): message templates, tokens, e-mail accounts and the e-mail queue.
 using System.Net;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc.ViewFeatures;
+using Newtonsoft.Json;
 using Nop.Core;
 using Nop.Core.Domain.Customers;
 using Nop.Core.Domain.Messages;
@@ -198,12 +201,30 @@ public interface INotificationService
     void ErrorNotification(string message, bool encode = true);
 }
 
-/// <summary>Keeps the notifications of the current request.</summary>
+/// <summary>Keeps the notifications in TempData, so a redirect still shows them; reading them marks them as shown.</summary>
 public class NotificationService : INotificationService
 {
-    public IList<NotifyData> Notifications { get; } = new List<NotifyData>();
+    private const string TempDataKey = "nop.notifications";
+    private readonly IHttpContextAccessor _httpContextAccessor;
+    private readonly ITempDataDictionaryFactory _tempDataDictionaryFactory;
 
-    private void Add(NotifyType type, string message, bool encode) => Notifications.Add(new NotifyData { Type = type, Message = message, Encode = encode });
+    public NotificationService(IHttpContextAccessor httpContextAccessor, ITempDataDictionaryFactory tempDataDictionaryFactory)
+    {
+        _httpContextAccessor = httpContextAccessor;
+        _tempDataDictionaryFactory = tempDataDictionaryFactory;
+    }
+
+    private ITempDataDictionary TempData => _tempDataDictionaryFactory.GetTempData(_httpContextAccessor.HttpContext);
+
+    public IList<NotifyData> Notifications =>
+        TempData[TempDataKey] is string json ? JsonConvert.DeserializeObject<List<NotifyData>>(json) : new List<NotifyData>();
+
+    private void Add(NotifyType type, string message, bool encode)
+    {
+        var notifications = Notifications;
+        notifications.Add(new NotifyData { Type = type, Message = message, Encode = encode });
+        TempData[TempDataKey] = JsonConvert.SerializeObject(notifications);
+    }
 
     public void SuccessNotification(string message, bool encode = true) => Add(NotifyType.Success, message, encode);
 
