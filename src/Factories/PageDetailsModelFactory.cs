@@ -649,8 +649,9 @@ namespace MelveVo.Plugin.Misc.CMSManager.Factories
             sb.AppendLine(string.Format("\"dateModified\": \"{0}\",", FixQuotes(page.UpdatedOnUtc.ToString(CMSManagerDefaults.JsonLdDateFormat))));
             sb.AppendLine(string.Format("\"url\": \"{0}\",", pageUrl));
             sb.AppendLine("\"image\": {");
-            sb.AppendLine("\"@type\": \"ImageObject\",");
-            if (model.PictureModel != null && !string.IsNullOrWhiteSpace(model.PictureModel.FullSizeImageUrl))
+            var hasImage = model.PictureModel != null && !string.IsNullOrWhiteSpace(model.PictureModel.FullSizeImageUrl);
+            sb.AppendLine(hasImage ? "\"@type\": \"ImageObject\"," : "\"@type\": \"ImageObject\"");
+            if (hasImage)
                 sb.AppendLine(string.Format("\"url\": \"{0}\"", model.PictureModel.FullSizeImageUrl));
 
             sb.AppendLine("},");

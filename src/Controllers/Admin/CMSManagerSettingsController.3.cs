@@ -105,6 +105,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
                     if (createTopMenuItem) await _menuService.CreateTopMenuItemAsync(storeScope);
                 }
                 await EngineContext.Current.Resolve<IStaticCacheManager>().RemoveByPrefixAsync(NopModelCacheDefaults.MenuPrefix);
+                await EngineContext.Current.Resolve<IStaticCacheManager>().RemoveByPrefixAsync(Infrastructure.Cache.ModelCacheEventConsumer.CMSManager_Pattern_PrefixCacheKey);
                 if (!string.IsNullOrWhiteSpace(model.RootSeName) && !string.Equals(model.RootSeName.Trim(), newRootSeName, StringComparison.InvariantCultureIgnoreCase))
                 {
                     string format = await _localizationService.GetResourceAsync("CMSManager.Configuration.Info.UpdateMenuRootSeNameUnchanged");
