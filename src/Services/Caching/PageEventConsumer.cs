@@ -12,14 +12,14 @@
     {
         protected override async Task ClearCacheAsync(CMSPage entity)
         {
-            if (entity == null) await RemoveByPrefixAsync(string.Format(ModelCacheEventConsumer.PageByKeyModelKey, entity.Id));
+            await RemoveByPrefixAsync(string.Format(ModelCacheEventConsumer.PageByKeyModelKey, entity.Id));
 
-            if (entity == null) await RemoveByPrefixAsync(WidgetModelDefaults.WidgetPrefixCacheKey);
-            if (entity == null) await RemoveByPrefixAsync(ModelCacheEventConsumer.PagesByTopicModelKey);
-            if (entity == null) await RemoveByPrefixAsync(ModelCacheEventConsumer.PagesSitemapModelKey);
-            if (entity == null) await RemoveByPrefixAsync(ModelCacheEventConsumer.PagesTopMenuModelKey);
-            if (entity == null) await RemoveByPrefixAsync(ModelCacheEventConsumer.PagesFooterModelKey);
-            if (entity == null) await RemoveByPrefixAsync(ModelCacheEventConsumer.PagesByCategoryModelKey);
-            if (entity == null) await RemoveByPrefixAsync(ModelCacheEventConsumer.PagesByManufacturerModelKey);
+            await RemoveByPrefixAsync(WidgetModelDefaults.WidgetPrefixCacheKey);
+            await RemoveByPrefixAsync(ModelCacheEventConsumer.PagesByTopicModelKey);
+            await RemoveByPrefixAsync(ModelCacheEventConsumer.PagesSitemapModelKey);
+            await RemoveByPrefixAsync(ModelCacheEventConsumer.PagesTopMenuModelKey);
+            await RemoveByPrefixAsync(ModelCacheEventConsumer.PagesFooterModelKey);
+            await RemoveByPrefixAsync(ModelCacheEventConsumer.PagesByCategoryModelKey);
+            await RemoveByPrefixAsync(ModelCacheEventConsumer.PagesByManufacturerModelKey);
         }
     } 
