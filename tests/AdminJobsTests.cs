@@ -254,6 +254,10 @@ public class AdminJobsTests(HostFixture host) : IAsyncLifetime
         Assert.StartsWith($"about-us-{_tag}", await Query<Picture, string>(t => t.First(p => p.Id == pictureId).SeoFilename));
         Assert.True(await Query<MenuItem, bool>(t => t.Any(m => m.Url.EndsWith("/" + seName))));
         await host.WithServicesAsync(async sp => await sp.GetRequiredService<IRepository<MenuItem>>().DeleteAsync(m => m.Url.EndsWith("/" + seName)));
+
+        // a taken SEO name gets a suffix
+        var twinId = await CreatePageAsync($"About us twin {_tag}", PageType.SimplePage, "SeName", seName);
+        Assert.True(await Query<UrlRecord, bool>(t => t.Any(u => u.EntityId == twinId && u.Slug == seName + "-2")));
     }
 
     [Fact]
