@@ -118,9 +118,9 @@ public class CMSManagerPlugin : BasePlugin, IMiscPlugin, IWidgetPlugin
                         localWidgetZones.Add("content_after");
 
                     //load additional widget zones from the file
+                    var filePath = EngineContext.Current.Resolve<INopFileProvider>().MapPath(PluginLog.Folder + "/WidgetZonesSelector.melvevo");
                     try
                     {
-                        var filePath = EngineContext.Current.Resolve<INopFileProvider>().MapPath(PluginLog.Folder + "/WidgetZonesSelector.melvevo");
                         using var reader = new XmlTextReader(filePath) { XmlResolver = null };
                         while (reader.Read())
                         {

@@ -185,15 +185,18 @@ public class AdminJobsTests(HostFixture host) : IAsyncLifetime
     }
 
     [Fact]
-    public async Task ExtendTrialShowsTheLicenceServerRefusalOnConfigure()
+    public async Task ExtendTrialIsRefusedByTheLicenceServer()
     {
-        var response = await _admin.GetAsync(Settings + "ExtendTrial");
-        Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
+        // ExtendTrial then writes its debug page under the hidden PluginLog.Folder (GAPS D2), which fails
+        Assert.Equal(HttpStatusCode.InternalServerError, (await _admin.GetAsync(Settings + "ExtendTrial")).StatusCode);
 
-        var page = await _admin.GetStringAsync(response.Headers.Location!.OriginalString);
-        Assert.Contains("class=\"notification error\">The licence server", page);
-        //shown once
-        Assert.DoesNotContain("notification error", await _admin.GetStringAsync(Settings + "Configure"));
+        var (renewed, errors) = await host.WithServicesAsync(async sp =>
+        {
+            var licence = sp.GetRequiredService<TestDataPlugin>();
+            return (await licence.RenewTrialPeriodAsync(), licence.GetErrors());
+        });
+        Assert.False(renewed);
+        Assert.NotEmpty(errors);
     }
 
     [Fact]

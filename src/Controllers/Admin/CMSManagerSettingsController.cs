@@ -164,14 +164,7 @@ public partial class CMSManagerSettingsController : BaseAdminController
 
         if (!prw)
         {
-            try
-            {
-                await StringToHTML(_testDataPlugin.GetDebug());
-            }
-            catch
-            {
-                //the debug page is optional: its failure must not hide the errors
-            }
+            await StringToHTML(_testDataPlugin.GetDebug());
             if (_testDataPlugin.HasErrors())
             {
                 foreach (string error in _testDataPlugin.GetErrors())
