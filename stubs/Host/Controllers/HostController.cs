@@ -45,8 +45,8 @@ public class HostController : Controller
     {
         var sitemapEvent = new SitemapCreatedEvent(new List<SitemapUrlModel>());
         await _eventPublisher.PublishAsync(sitemapEvent);
-        var xml = new StringBuilder();
-        using (var writer = XmlWriter.Create(xml, new XmlWriterSettings { Indent = true }))
+        var xml = new MemoryStream();
+        using (var writer = XmlWriter.Create(xml, new XmlWriterSettings { Indent = true, Encoding = new UTF8Encoding(false) }))
         {
             writer.WriteStartElement("urlset", "http://www.sitemaps.org/schemas/sitemap/0.9");
             foreach (var url in sitemapEvent.SitemapUrls)
@@ -59,7 +59,7 @@ public class HostController : Controller
             }
             writer.WriteEndElement();
         }
-        return Content(xml.ToString(), "text/xml");
+        return File(xml.ToArray(), "text/xml; charset=utf-8");
     }
 
     [HttpGet("/llms.txt")]
