@@ -31,7 +31,7 @@ public class AdminJobsTests(HostFixture host) : IAsyncLifetime
     private readonly string _tag = Guid.NewGuid().ToString("N")[..8];
     private int _lastPageId;
 
-    public async Task InitializeAsync() => _lastPageId = await Query<CMSPage, int>(t => t.OrderByDescending(p => p.Id).Select(p => p.Id).FirstOrDefault());
+    public async Task InitializeAsync() => _lastPageId = await host.QueryAsync<CMSPage, int>(t => t.OrderByDescending(p => p.Id).Select(p => p.Id).FirstOrDefault());
 
     public async Task DisposeAsync()
     {
@@ -55,8 +55,6 @@ public class AdminJobsTests(HostFixture host) : IAsyncLifetime
 
     #region Utilities
 
-    private Task<TResult> Query<T, TResult>(Func<IQueryable<T>, TResult> query) where T : BaseEntity =>
-        host.WithServicesAsync(sp => Task.FromResult(query(sp.GetRequiredService<IRepository<T>>().Table)));
 
     private static FormUrlEncodedContent Form(IEnumerable<object> pairs)
     {
@@ -73,9 +71,9 @@ public class AdminJobsTests(HostFixture host) : IAsyncLifetime
         return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement.GetProperty("data").EnumerateArray().ToArray();
     }
 
-    private Task<int> TemplateIdAsync(PageType type) => Query<CMSPageTemplate, int>(t => t.First(x => x.PageTypeId == (int)type).Id);
+    private Task<int> TemplateIdAsync(PageType type) => host.QueryAsync<CMSPageTemplate, int>(t => t.First(x => x.PageTypeId == (int)type).Id);
 
-    private Task<CMSPage> PageAsync(int id) => Query<CMSPage, CMSPage>(t => t.FirstOrDefault(p => p.Id == id));
+    private Task<CMSPage> PageAsync(int id) => host.QueryAsync<CMSPage, CMSPage>(t => t.FirstOrDefault(p => p.Id == id));
 
     /// <summary>Creates a page through the Create form, as the page editor does.</summary>
     private async Task<int> CreatePageAsync(string name, PageType type = PageType.SimplePage, params object[] more)
@@ -84,7 +82,7 @@ public class AdminJobsTests(HostFixture host) : IAsyncLifetime
         var response = await Post(Pages + "Create", ["Name", name, "PageTypeId", (int)type, "DateUtc", "2025-01-01", "Published", true,
             "SimplePageTemplateId", template, "GroupedPageTemplateId", template, .. more]);
         Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
-        return await Query<CMSPage, int>(t => t.Single(p => p.Name == name).Id);
+        return await host.QueryAsync<CMSPage, int>(t => t.Single(p => p.Name == name).Id);
     }
 
     private Task<CMSManagerSettings> LoadSettingsAsync(int storeId = 0) =>
@@ -110,23 +108,23 @@ public class AdminJobsTests(HostFixture host) : IAsyncLifetime
         var page = await _admin.GetStringAsync(Settings + "Configure");
         Assert.Contains("Licence: Unregistered", page);
         Assert.Contains($"name=\"NumberOfTags\" value=\"{settings.NumberOfTags}\"", page);
-        var languageId = await Query<Language, int>(t => t.First().Id);
+        var languageId = await host.QueryAsync<Language, int>(t => t.First().Id);
         var rootSeName = $"cms-{_tag}";
-        var lastSlugId = await Query<UrlRecord, int>(t => t.Max(u => u.Id));
+        var lastSlugId = await host.QueryAsync<UrlRecord, int>(t => t.Max(u => u.Id));
 
         var response = await Post(Settings + "Configure", ConfigureForm(settings, "PageSize", 21, "RootSeName", rootSeName, "IncludeInTopMenu", true,
             "TopMenuItemId", 0, "Locales[0].LanguageId", languageId, "Locales[0].RootPageTitle", "Localized root", "Locales[0].RootSeName", ""));
 
         Assert.Contains("The settings have been saved.", await response.Content.ReadAsStringAsync());
         Assert.Equal(21, (await LoadSettingsAsync()).PageSize);
-        Assert.True(await Query<UrlRecord, bool>(t => t.Any(u => u.EntityName == nameof(CMSPageRoot) && u.IsActive && u.LanguageId == 0 && u.Slug == rootSeName)));
-        Assert.True(await Query<LocalizedProperty, bool>(t => t.Any(l => l.LocaleKeyGroup == nameof(Setting) && l.LocaleValue == "Localized root")));
-        var menuItem = await Query<MenuItem, MenuItem>(t => t.Single(m => m.Url.EndsWith("/" + rootSeName)));
+        Assert.True(await host.QueryAsync<UrlRecord, bool>(t => t.Any(u => u.EntityName == nameof(CMSPageRoot) && u.IsActive && u.LanguageId == 0 && u.Slug == rootSeName)));
+        Assert.True(await host.QueryAsync<LocalizedProperty, bool>(t => t.Any(l => l.LocaleKeyGroup == nameof(Setting) && l.LocaleValue == "Localized root")));
+        var menuItem = await host.QueryAsync<MenuItem, MenuItem>(t => t.Single(m => m.Url.EndsWith("/" + rootSeName)));
 
         //restore: the old root SeName, no localized title, no top-menu item
         await Post(Settings + "Configure", ConfigureForm(settings, "RootSeName", "pages", "IncludeInTopMenu", false, "TopMenuItemId", menuItem.Id,
             "Locales[0].LanguageId", languageId, "Locales[0].RootPageTitle", ""));
-        Assert.False(await Query<MenuItem, bool>(t => t.Any(m => m.Id == menuItem.Id)));
+        Assert.False(await host.QueryAsync<MenuItem, bool>(t => t.Any(m => m.Id == menuItem.Id)));
         Assert.Equal(settings.PageSize, (await LoadSettingsAsync()).PageSize);
         await host.WithServicesAsync(async sp =>
         {
@@ -158,7 +156,7 @@ public class AdminJobsTests(HostFixture host) : IAsyncLifetime
             Assert.Contains("id=\"PageSize_OverrideForStore\" name=\"PageSize_OverrideForStore\" value=\"true\" checked=\"checked\"", await _admin.GetStringAsync(Settings + "Configure"));
 
             await Post(Settings + "Configure", ConfigureForm(settings, "PageSize_OverrideForStore", false));
-            Assert.False(await Query<Setting, bool>(t => t.Any(s => s.Name == "cmsmanagersettings.pagesize" && s.StoreId == store.Id)));
+            Assert.False(await host.QueryAsync<Setting, bool>(t => t.Any(s => s.Name == "cmsmanagersettings.pagesize" && s.StoreId == store.Id)));
         }
         finally
         {
@@ -206,14 +204,14 @@ public class AdminJobsTests(HostFixture host) : IAsyncLifetime
         Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
 
         var last = _lastPageId;
-        var pages = await Query<CMSPage, List<CMSPage>>(t => t.Where(p => p.Id > last).ToList());
+        var pages = await host.QueryAsync<CMSPage, List<CMSPage>>(t => t.Where(p => p.Id > last).ToList());
         Assert.Equal(11, pages.Count(p => p.PageType == PageType.GroupedPage));
         Assert.Equal(3, pages.Count(p => p.PageType == PageType.SimplePage));
-        var productIds = await Query<Product, List<int>>(t => t.Select(p => p.Id).ToList());
-        Assert.Equal(5, await Query<CMSPageProduct, int>(t => t.Count(x => x.PageId > last && productIds.Contains(x.ProductId))));
-        var categoryIds = await Query<Category, List<int>>(t => t.Select(c => c.Id).ToList());
-        Assert.Equal(2, await Query<CMSPageCategory, int>(t => t.Count(x => x.PageId > last && categoryIds.Contains(x.CategoryId))));
-        Assert.Equal(14, await Query<UrlRecord, int>(t => t.Count(u => u.EntityName == nameof(CMSPage) && u.EntityId > last)));
+        var productIds = await host.QueryAsync<Product, List<int>>(t => t.Select(p => p.Id).ToList());
+        Assert.Equal(5, await host.QueryAsync<CMSPageProduct, int>(t => t.Count(x => x.PageId > last && productIds.Contains(x.ProductId))));
+        var categoryIds = await host.QueryAsync<Category, List<int>>(t => t.Select(c => c.Id).ToList());
+        Assert.Equal(2, await host.QueryAsync<CMSPageCategory, int>(t => t.Count(x => x.PageId > last && categoryIds.Contains(x.CategoryId))));
+        Assert.Equal(14, await host.QueryAsync<UrlRecord, int>(t => t.Count(u => u.EntityName == nameof(CMSPage) && u.EntityId > last)));
     }
 
     #endregion
@@ -250,28 +248,28 @@ public class AdminJobsTests(HostFixture host) : IAsyncLifetime
         var page = await PageAsync(id);
         Assert.Equal(await TemplateIdAsync(PageType.SimplePage), page.PageTemplateId);
         Assert.True(page.SubjectToAcl && page.LimitedToStores);
-        Assert.True(await Query<UrlRecord, bool>(t => t.Any(u => u.EntityName == nameof(CMSPage) && u.EntityId == id && u.Slug == seName && u.IsActive)));
-        Assert.True(await Query<LocalizedProperty, bool>(t => t.Any(l => l.EntityId == id && l.LocaleKeyGroup == nameof(CMSPage) && l.LocaleValue == $"Über uns {_tag}")));
-        Assert.True(await Query<AclRecord, bool>(t => t.Any(a => a.EntityId == id && a.EntityName == nameof(CMSPage) && a.CustomerRoleId == roleId)));
-        Assert.True(await Query<StoreMapping, bool>(t => t.Any(s => s.EntityId == id && s.EntityName == nameof(CMSPage) && s.StoreId == storeId)));
-        Assert.StartsWith($"about-us-{_tag}", await Query<Picture, string>(t => t.First(p => p.Id == pictureId).SeoFilename));
-        Assert.True(await Query<MenuItem, bool>(t => t.Any(m => m.Url.EndsWith("/" + seName))));
+        Assert.True(await host.QueryAsync<UrlRecord, bool>(t => t.Any(u => u.EntityName == nameof(CMSPage) && u.EntityId == id && u.Slug == seName && u.IsActive)));
+        Assert.True(await host.QueryAsync<LocalizedProperty, bool>(t => t.Any(l => l.EntityId == id && l.LocaleKeyGroup == nameof(CMSPage) && l.LocaleValue == $"Über uns {_tag}")));
+        Assert.True(await host.QueryAsync<AclRecord, bool>(t => t.Any(a => a.EntityId == id && a.EntityName == nameof(CMSPage) && a.CustomerRoleId == roleId)));
+        Assert.True(await host.QueryAsync<StoreMapping, bool>(t => t.Any(s => s.EntityId == id && s.EntityName == nameof(CMSPage) && s.StoreId == storeId)));
+        Assert.StartsWith($"about-us-{_tag}", await host.QueryAsync<Picture, string>(t => t.First(p => p.Id == pictureId).SeoFilename));
+        Assert.True(await host.QueryAsync<MenuItem, bool>(t => t.Any(m => m.Url.EndsWith("/" + seName))));
         await host.WithServicesAsync(async sp => await sp.GetRequiredService<IRepository<MenuItem>>().DeleteAsync(m => m.Url.EndsWith("/" + seName)));
 
         // a taken SEO name gets a suffix
         var twinId = await CreatePageAsync($"About us twin {_tag}", PageType.SimplePage, "SeName", seName);
-        Assert.True(await Query<UrlRecord, bool>(t => t.Any(u => u.EntityId == twinId && u.Slug == seName + "-2")));
+        Assert.True(await host.QueryAsync<UrlRecord, bool>(t => t.Any(u => u.EntityId == twinId && u.Slug == seName + "-2")));
     }
 
     [Fact]
     public async Task CreateWithAnEmptyNameIsRefusedByValidation()
     {
-        var before = await Query<CMSPage, int>(t => t.Count());
+        var before = await host.QueryAsync<CMSPage, int>(t => t.Count());
 
         var response = await Post(Pages + "Create", "Name", "", "PageTypeId", 5, "DateUtc", "2025-01-01");
 
         Assert.NotEqual(HttpStatusCode.Redirect, response.StatusCode);
-        Assert.Equal(before, await Query<CMSPage, int>(t => t.Count()));
+        Assert.Equal(before, await host.QueryAsync<CMSPage, int>(t => t.Count()));
     }
 
     [Fact]
@@ -285,13 +283,13 @@ public class AdminJobsTests(HostFixture host) : IAsyncLifetime
                 .Select(i => new CMSPage { Name = $"Filler {i}", PageType = PageType.SimplePage, DateUtc = DateTime.UtcNow }).ToList());
             return 0;
         });
-        Assert.Equal(24, await Query<CMSPage, int>(t => t.Count()));
+        Assert.Equal(24, await host.QueryAsync<CMSPage, int>(t => t.Count()));
 
         await CreatePageAsync($"Twenty-fifth {_tag}");
         var response = await Post(Pages + "Create", "Name", $"Twenty-sixth {_tag}", "PageTypeId", 5, "DateUtc", "2025-01-01");
 
         Assert.NotEqual(HttpStatusCode.Redirect, response.StatusCode);
-        Assert.Equal(25, await Query<CMSPage, int>(t => t.Count()));
+        Assert.Equal(25, await host.QueryAsync<CMSPage, int>(t => t.Count()));
     }
 
     [Fact]
@@ -300,7 +298,7 @@ public class AdminJobsTests(HostFixture host) : IAsyncLifetime
         var name = $"Draft {_tag}";
         var template = await TemplateIdAsync(PageType.SimplePage);
         var created = await Post(Pages + "Create", "Name", name, "PageTypeId", 5, "DateUtc", "2025-01-01", "SimplePageTemplateId", template, "save-continue", "");
-        var id = await Query<CMSPage, int>(t => t.Single(p => p.Name == name).Id);
+        var id = await host.QueryAsync<CMSPage, int>(t => t.Single(p => p.Name == name).Id);
         Assert.EndsWith($"/Admin/CMSPageAdmin/Edit/{id}", created.Headers.Location!.OriginalString);
 
         var edited = await Post(Pages + "Edit", "Id", id, "Name", $"Final {_tag}", "SeName", $"final-{_tag}", "PageTypeId", 5, "DateUtc", "2025-02-01",
@@ -308,7 +306,7 @@ public class AdminJobsTests(HostFixture host) : IAsyncLifetime
         Assert.Equal(HttpStatusCode.Redirect, edited.StatusCode);
         var page = await PageAsync(id);
         Assert.Equal(($"Final {_tag}", "Short", true), (page.Name, page.ShortDescription, page.Published));
-        Assert.True(await Query<UrlRecord, bool>(t => t.Any(u => u.EntityName == nameof(CMSPage) && u.EntityId == id && u.Slug == $"final-{_tag}" && u.IsActive)));
+        Assert.True(await host.QueryAsync<UrlRecord, bool>(t => t.Any(u => u.EntityName == nameof(CMSPage) && u.EntityId == id && u.Slug == $"final-{_tag}" && u.IsActive)));
 
         Assert.Equal(HttpStatusCode.Redirect, (await Post(Pages + "Delete", "id", id)).StatusCode);
         Assert.Null(await PageAsync(id));
@@ -322,7 +320,7 @@ public class AdminJobsTests(HostFixture host) : IAsyncLifetime
     public async Task ProductsOfAPageAreAddedListedUpdatedAndDeleted()
     {
         var pageId = await CreatePageAsync($"Products {_tag}");
-        var productId = await Query<Product, int>(t => t.First().Id);
+        var productId = await host.QueryAsync<Product, int>(t => t.First().Id);
 
         await Post(Pages + $"ProductAddPopup?pageId={pageId}", "SelectedProductIds", productId, "save", "");
         var link = Assert.Single(await PostList(Pages + "ProductList", "PageId", pageId));
@@ -330,7 +328,7 @@ public class AdminJobsTests(HostFixture host) : IAsyncLifetime
         var linkId = link.GetProperty("Id").GetInt32();
 
         await Post(Pages + "ProductUpdate", "Id", linkId, "DisplayOrder", 7);
-        Assert.Equal(7, await Query<CMSPageProduct, int>(t => t.Single(x => x.Id == linkId).DisplayOrder));
+        Assert.Equal(7, await host.QueryAsync<CMSPageProduct, int>(t => t.Single(x => x.Id == linkId).DisplayOrder));
         await Post(Pages + "ProductDelete", "id", linkId);
         Assert.Empty(await PostList(Pages + "ProductList", "PageId", pageId));
     }
@@ -339,7 +337,7 @@ public class AdminJobsTests(HostFixture host) : IAsyncLifetime
     public async Task CategoriesAndManufacturersOfAPageAreInsertedListedUpdatedAndDeleted()
     {
         var pageId = await CreatePageAsync($"Catalog links {_tag}");
-        foreach (var (kind, entityId) in new[] { ("Category", await Query<Category, int>(t => t.First().Id)), ("Manufacturer", await Query<Manufacturer, int>(t => t.First().Id)) })
+        foreach (var (kind, entityId) in new[] { ("Category", await host.QueryAsync<Category, int>(t => t.First().Id)), ("Manufacturer", await host.QueryAsync<Manufacturer, int>(t => t.First().Id)) })
         {
             await Post(Pages + kind + "Insert", "PageId", pageId, kind + "Id", entityId, "DisplayOrder", 1);
             await Post(Pages + kind + "Insert", "PageId", pageId, kind + "Id", entityId, "DisplayOrder", 1);
@@ -368,7 +366,7 @@ public class AdminJobsTests(HostFixture host) : IAsyncLifetime
         var mappingId = child.GetProperty("Id").GetInt32();
         Assert.Equal(groupId, Assert.Single(await PostList(Pages + "ParentGroupedPageList", "PageId", simpleId)).GetProperty("GroupId").GetInt32());
         await Post(Pages + "ChildSimplePageUpdate", "Id", mappingId, "DisplayOrder", 3);
-        Assert.Equal(3, await Query<CMSPageGroup, int>(t => t.Single(x => x.Id == mappingId).DisplayOrder));
+        Assert.Equal(3, await host.QueryAsync<CMSPageGroup, int>(t => t.Single(x => x.Id == mappingId).DisplayOrder));
         await Post(Pages + "ParentGroupedPageDelete", "id", mappingId);
         Assert.Empty(await PostList(Pages + "ChildSimplePageList", "PageId", groupId));
 
@@ -396,7 +394,7 @@ public class AdminJobsTests(HostFixture host) : IAsyncLifetime
     public async Task CmsPagesTabOfAProductAddsListsAndRemovesPages()
     {
         var pageId = await CreatePageAsync($"Tab {_tag}");
-        var productId = await Query<Product, int>(t => t.First().Id);
+        var productId = await host.QueryAsync<Product, int>(t => t.First().Id);
 
         await Post(Pages + "PageAddPopup", "EntityGroup", "Product", "EntityId", productId, "SelectedPageIds", pageId, "save", "");
         Assert.Contains(await PostList(Pages + "AdminTabStripContentList", "EntityGroup", "Product", "EntityId", productId), p => p.GetProperty("Id").GetInt32() == pageId);
@@ -446,11 +444,11 @@ public class AdminJobsTests(HostFixture host) : IAsyncLifetime
         var id = template.GetProperty("Id").GetInt32();
 
         await Post(templates + "PageTemplateUpdate", "Id", id, "Name", $"Wider {_tag}", "ViewPath", "Wider.cshtml", "PageTypeId", 10, "DisplayOrder", 3);
-        var saved = await Query<CMSPageTemplate, CMSPageTemplate>(t => t.Single(x => x.Id == id));
+        var saved = await host.QueryAsync<CMSPageTemplate, CMSPageTemplate>(t => t.Single(x => x.Id == id));
         Assert.Equal(($"Wider {_tag}", "Wider.cshtml", 5), (saved.Name, saved.ViewPath, saved.PageTypeId));
 
         await Post(templates + "PageTemplateDelete", "id", id);
-        Assert.False(await Query<CMSPageTemplate, bool>(t => t.Any(x => x.Id == id)));
+        Assert.False(await host.QueryAsync<CMSPageTemplate, bool>(t => t.Any(x => x.Id == id)));
     }
 
     [Fact]
@@ -459,7 +457,7 @@ public class AdminJobsTests(HostFixture host) : IAsyncLifetime
         var response = await Post("/Admin/CMSPageTemplate/PageTemplateAdd", "Name", $"Broken {_tag}", "ViewPath", "", "PageTypeId", 5);
 
         Assert.Contains("View path is required.", await response.Content.ReadAsStringAsync());
-        Assert.False(await Query<CMSPageTemplate, bool>(t => t.Any(x => x.Name == $"Broken {_tag}")));
+        Assert.False(await host.QueryAsync<CMSPageTemplate, bool>(t => t.Any(x => x.Name == $"Broken {_tag}")));
     }
 
     [Fact]
@@ -479,7 +477,7 @@ public class AdminJobsTests(HostFixture host) : IAsyncLifetime
     public async Task AGuestIsRefusedByThePermissionCheck()
     {
         var guest = host.Client();
-        var before = await Query<CMSPage, int>(t => t.Count());
+        var before = await host.QueryAsync<CMSPage, int>(t => t.Count());
 
         Assert.Equal(HttpStatusCode.Forbidden, (await guest.GetAsync(Settings + "Configure")).StatusCode);
         Assert.Equal(HttpStatusCode.Forbidden, (await guest.GetAsync(Settings + "Import")).StatusCode);
@@ -488,7 +486,7 @@ public class AdminJobsTests(HostFixture host) : IAsyncLifetime
         Assert.Equal(HttpStatusCode.Forbidden, (await guest.PostAsync("/Admin/CMSPageCommentAdmin/List", Form([]))).StatusCode);
         Assert.Equal(HttpStatusCode.Forbidden, (await guest.PostAsync("/Admin/CMSPageTemplate/PageTemplateAdd", Form(["Name", "x", "ViewPath", "x"]))).StatusCode);
         Assert.Equal("/login", (await guest.GetAsync("/Admin")).Headers.Location!.OriginalString);
-        Assert.Equal(before, await Query<CMSPage, int>(t => t.Count()));
+        Assert.Equal(before, await host.QueryAsync<CMSPage, int>(t => t.Count()));
     }
 
     #endregion

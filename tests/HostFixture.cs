@@ -35,8 +35,9 @@ public class HostFixture : WebApplicationFactory<Program>
         return await action(scope.ServiceProvider);
     }
 
-    public static async Task<HttpResponseMessage> PostFormAsync(HttpClient client, string url, IDictionary<string, string> form) =>
-        await client.PostAsync(url, new FormUrlEncodedContent(form));
+    /// <summary>Reads a table of the host's database.</summary>
+    public Task<TResult> QueryAsync<T, TResult>(Func<IQueryable<T>, TResult> query) where T : Nop.Core.BaseEntity =>
+        WithServicesAsync(sp => Task.FromResult(query(sp.GetRequiredService<Nop.Data.IRepository<T>>().Table)));
 
     protected override void Dispose(bool disposing)
     {

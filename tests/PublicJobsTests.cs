@@ -27,8 +27,8 @@ public class PublicJobsTests(HostFixture host) : IAsyncLifetime
 
     public async Task InitializeAsync()
     {
-        _lastPageId = await Query<CMSPage, int>(t => t.Max(p => (int?)p.Id) ?? 0);
-        _lastMenuItemId = await Query<MenuItem, int>(t => t.Max(m => (int?)m.Id) ?? 0);
+        _lastPageId = await host.QueryAsync<CMSPage, int>(t => t.Max(p => (int?)p.Id) ?? 0);
+        _lastMenuItemId = await host.QueryAsync<MenuItem, int>(t => t.Max(m => (int?)m.Id) ?? 0);
         _settings = await Services(sp => sp.GetRequiredService<ISettingService>().LoadSettingAsync<CMSManagerSettings>());
     }
 
@@ -49,8 +49,6 @@ public class PublicJobsTests(HostFixture host) : IAsyncLifetime
 
     private Task<T> Services<T>(Func<IServiceProvider, Task<T>> action) => host.WithServicesAsync(action);
 
-    private Task<TResult> Query<T, TResult>(Func<IQueryable<T>, TResult> query) where T : BaseEntity =>
-        Services(sp => Task.FromResult(query(sp.GetRequiredService<IRepository<T>>().Table)));
 
     /// <summary>A posted form from name/value pairs; a later value of a name replaces the earlier one.</summary>
     private static FormUrlEncodedContent Form(params object[] pairs)
@@ -64,11 +62,11 @@ public class PublicJobsTests(HostFixture host) : IAsyncLifetime
     /// <summary>Creates a published page through the admin Create form; its SEO name is its name.</summary>
     private async Task<int> CreatePageAsync(string name, PageType type = PageType.SimplePage, params object[] more)
     {
-        var template = await Query<CMSPageTemplate, int>(t => t.First(x => x.PageTypeId == (int)type).Id);
+        var template = await host.QueryAsync<CMSPageTemplate, int>(t => t.First(x => x.PageTypeId == (int)type).Id);
         var response = await _admin.PostAsync("/Admin/CMSPageAdmin/Create", Form(["Name", name, "SeName", name, "PageTypeId", (int)type,
             "SimplePageTemplateId", template, "GroupedPageTemplateId", template, "Published", true, "DateUtc", "2030-01-01", .. more]));
         Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
-        return await Query<CMSPage, int>(t => t.Single(p => p.Name == name).Id);
+        return await host.QueryAsync<CMSPage, int>(t => t.Single(p => p.Name == name).Id);
     }
 
     /// <summary>Puts a simple page in a page group (the admin has no form for it: the sample data and the services do it).</summary>
@@ -246,7 +244,7 @@ public class PublicJobsTests(HostFixture host) : IAsyncLifetime
     {
         await SetAsync(s => s.NotifyAboutNewBlogComments = true);
         var page = await CreatePageAsync($"{_id}-page", more: ["AllowComments", true]);
-        var lastEmailId = await Query<QueuedEmail, int>(t => t.Max(e => (int?)e.Id) ?? 0);
+        var lastEmailId = await host.QueryAsync<QueuedEmail, int>(t => t.Max(e => (int?)e.Id) ?? 0);
 
         var response = await CommentAsync(_admin, page, "Nice page");
 
@@ -256,8 +254,8 @@ public class PublicJobsTests(HostFixture host) : IAsyncLifetime
         Assert.Contains("<p class=\"result\">Your comment has been added.</p>", html);
         Assert.Contains("<h2>Comments (1)</h2>", html);
         Assert.Contains("<p>Nice page</p>", html);
-        Assert.Equal(1, await Query<CMSPage, int>(t => t.Single(p => p.Id == page).CommentCount));
-        var email = await Query<QueuedEmail, QueuedEmail>(t => t.Single(e => e.Id > lastEmailId));
+        Assert.Equal(1, await host.QueryAsync<CMSPage, int>(t => t.Single(p => p.Id == page).CommentCount));
+        var email = await host.QueryAsync<QueuedEmail, QueuedEmail>(t => t.Single(e => e.Id > lastEmailId));
         Assert.Contains(_id + "-page", email.Body);
     }
 
@@ -270,7 +268,7 @@ public class PublicJobsTests(HostFixture host) : IAsyncLifetime
         Assert.Contains("Enter a comment.", await empty.Content.ReadAsStringAsync());
         var guest = await CommentAsync(_guest, page, "From a guest");
         Assert.Contains("Only registered customers can leave comments.", await guest.Content.ReadAsStringAsync());
-        Assert.Equal(0, await Query<CMSPageComment, int>(t => t.Count(c => c.PageId == page)));
+        Assert.Equal(0, await host.QueryAsync<CMSPageComment, int>(t => t.Count(c => c.PageId == page)));
 
         await SetAsync(s => s.AllowNotRegisteredUsersToLeaveComments = true);
         Assert.Equal(HttpStatusCode.Redirect, (await CommentAsync(_guest, page, "From a guest")).StatusCode);
@@ -319,7 +317,7 @@ public class PublicJobsTests(HostFixture host) : IAsyncLifetime
         var group = await CreatePageAsync($"{_id}-group", PageType.GroupedPage);
         var page = await CreatePageAsync($"{_id}-page", more: ["Tags", $"{_id}tag"]);
         await LinkAsync(page, group);
-        var product = await Query<Product, Product>(t => t.First(p => p.Published && !p.Deleted));
+        var product = await host.QueryAsync<Product, Product>(t => t.First(p => p.Published && !p.Deleted));
         await Services(async sp =>
         {
             await sp.GetRequiredService<IPageService>().InsertPageProductAsync(new CMSPageProduct { PageId = page, ProductId = product.Id });
