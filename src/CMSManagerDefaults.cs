@@ -12,8 +12,6 @@ namespace MelveVo.Plugin.Misc.CMSManager
 
         public static string EntityName => nameof(Domain.CMSPageRoot);
 
-        public static string CMSEntityName => nameof(Domain.CMSPage);
-
         public static string HomePageTopicSystemName => "";
 
         public static string HomePageTopicDefaultBody => "";

@@ -113,13 +113,15 @@ public class AdminJobsTests(HostFixture host) : IAsyncLifetime
         var lastSlugId = await host.QueryAsync<UrlRecord, int>(t => t.Max(u => u.Id));
 
         var response = await Post(Settings + "Configure", ConfigureForm(settings, "PageSize", 21, "RootSeName", rootSeName, "IncludeInTopMenu", true,
-            "TopMenuItemId", 0, "Locales[0].LanguageId", languageId, "Locales[0].RootPageTitle", "Localized root", "Locales[0].RootSeName", ""));
+            "TopMenuItemId", 0, "RootPageTitle", "Knowledge base", "RootPageMetaTitle", "KB meta",
+            "Locales[0].LanguageId", languageId, "Locales[0].RootPageTitle", "Localized root", "Locales[0].RootSeName", ""));
 
         Assert.Contains("The settings have been saved.", await response.Content.ReadAsStringAsync());
         Assert.Equal(21, (await LoadSettingsAsync()).PageSize);
         Assert.True(await host.QueryAsync<UrlRecord, bool>(t => t.Any(u => u.EntityName == nameof(CMSPageRoot) && u.IsActive && u.LanguageId == 0 && u.Slug == rootSeName)));
         Assert.True(await host.QueryAsync<LocalizedProperty, bool>(t => t.Any(l => l.LocaleKeyGroup == nameof(Setting) && l.LocaleValue == "Localized root")));
         var menuItem = await host.QueryAsync<MenuItem, MenuItem>(t => t.Single(m => m.Url.EndsWith("/" + rootSeName)));
+        Assert.Contains("<h1>Localized root</h1>", await _admin.GetStringAsync("/pages")); //the working language's root SeName
 
         //restore: the old root SeName, no localized title, no top-menu item
         await Post(Settings + "Configure", ConfigureForm(settings, "RootSeName", "pages", "IncludeInTopMenu", false, "TopMenuItemId", menuItem.Id,

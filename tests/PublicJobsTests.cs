@@ -126,6 +126,7 @@ public class PublicJobsTests(HostFixture host) : IAsyncLifetime
 
         var html = await GetAsync("/pages");
 
+        Assert.Contains("<h1>Pages</h1>", html);
         Assert.Contains($"<a href=\"/{_id}-page\">{_id}-page</a>", Between(html, "<ul class=\"cms-pages\">", "</ul>"));
     }
 

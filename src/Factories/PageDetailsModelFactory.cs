@@ -758,6 +758,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Factories
 
                 if (model.GroupedPageType == GroupedPageType.RootPage)
                 {
+                    model.Name = await _pageProcessingService.GetRootPageTitleAsync();
                     model.RootPageDescription = await _pageProcessingService.GetRootPageDescriptionAsync();
                     model.MetaKeywords = await _pageProcessingService.GetRootPageMetaKeywordsAsync();
                     model.MetaDescription = await _pageProcessingService.GetRootPageMetaDescriptionAsync();
