@@ -176,9 +176,8 @@ public class AdminJobsTests(HostFixture host) : IAsyncLifetime
     public async Task DebugLogActionsReturnToConfigure()
     {
         //the log file lies under the hidden path: nothing to download, clearing does no harm
-        foreach (var action in new[] { "ClearLogFile", "GetLogFile" })
+        foreach (var response in new[] { await Post(Settings + "ClearLogFile"), await _admin.GetAsync(Settings + "GetLogFile") })
         {
-            var response = await _admin.GetAsync(Settings + action);
             Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
             Assert.EndsWith("/Admin/CMSManagerSettings/Configure", response.Headers.Location!.OriginalString);
         }
@@ -202,7 +201,8 @@ public class AdminJobsTests(HostFixture host) : IAsyncLifetime
     [Fact]
     public async Task ImportCreatesSamplePageGroupsAndPagesLinkedToProductsAndCategories()
     {
-        var response = await _admin.GetAsync(Settings + "Import");
+        await _admin.GetAsync(Settings + "Import"); // a GET imports nothing: the counts below are of one import
+        var response = await Post(Settings + "Import");
         Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
 
         var last = _lastPageId;
@@ -329,6 +329,7 @@ public class AdminJobsTests(HostFixture host) : IAsyncLifetime
         Assert.Equal(productId, link.GetProperty("ProductId").GetInt32());
         var linkId = link.GetProperty("Id").GetInt32();
 
+        await _admin.GetAsync(Pages + $"ProductDelete?id={linkId}"); // a GET deletes nothing
         await Post(Pages + "ProductUpdate", "Id", linkId, "DisplayOrder", 7);
         Assert.Equal(7, await host.QueryAsync<CMSPageProduct, int>(t => t.Single(x => x.Id == linkId).DisplayOrder));
         await Post(Pages + "ProductDelete", "id", linkId);
@@ -425,6 +426,7 @@ public class AdminJobsTests(HostFixture host) : IAsyncLifetime
             return comments.Select(c => c.Id).Append(customerId).ToArray();
         });
 
+        await _admin.GetAsync($"/Admin/CMSPageCommentAdmin/CommentDelete?id={ids[0]}"); // a GET deletes nothing
         Assert.Equal(3, (await PostList("/Admin/CMSPageCommentAdmin/List", "PageId", pageId)).Count(c => c.GetProperty("Comment").GetString().Contains(_tag)));
         Assert.Equal(3, (await PostList("/Admin/CMSPageCommentAdmin/AdminTabStripContentCustomerList", "EntityGroup", "Customer", "EntityId", ids[3]))
             .Count(c => c.GetProperty("PageTitle").GetString() == $"Discussed {_tag}"));
@@ -482,7 +484,7 @@ public class AdminJobsTests(HostFixture host) : IAsyncLifetime
         var before = await host.QueryAsync<CMSPage, int>(t => t.Count());
 
         Assert.Equal(HttpStatusCode.Forbidden, (await guest.GetAsync(Settings + "Configure")).StatusCode);
-        Assert.Equal(HttpStatusCode.Forbidden, (await guest.GetAsync(Settings + "Import")).StatusCode);
+        Assert.Equal(HttpStatusCode.Forbidden, (await guest.PostAsync(Settings + "Import", null)).StatusCode);
         Assert.Equal(HttpStatusCode.Forbidden, (await guest.PostAsync(Pages + "List", Form([]))).StatusCode);
         Assert.Equal(HttpStatusCode.Forbidden, (await guest.PostAsync(Pages + "Create", Form(["Name", "By a guest", "PageTypeId", 5]))).StatusCode);
         Assert.Equal(HttpStatusCode.Forbidden, (await guest.PostAsync("/Admin/CMSPageCommentAdmin/List", Form([]))).StatusCode);

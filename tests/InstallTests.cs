@@ -17,9 +17,9 @@ namespace MelveVo.Plugin.Misc.CMSManager.Tests;
 [Collection(nameof(HostCollection))]
 public class InstallTests(HostFixture host)
 {
-    private const string Installed = "7 tables, 2 templates, settings True, widget True, 2 message templates, resources True, permission True, root slug True";
+    private const string Installed = "7 tables, 2 templates, settings True, widget True, 2 message templates, resources True, permission True, root slug True, comment count INTEGER";
     // The root slug stays: uninstall looks it up by the hidden PluginLog.Folder entity name (GAPS D2).
-    private const string Removed = "0 tables, 0 templates, settings False, widget False, 0 message templates, resources False, permission False, root slug True";
+    private const string Removed = "0 tables, 0 templates, settings False, widget False, 0 message templates, resources False, permission False, root slug True, comment count ";
 
     /// <summary>What install leaves in the database, in one line.</summary>
     private Task<string> InstalledPartsAsync() => host.WithServicesAsync(async sp =>
@@ -30,6 +30,8 @@ public class InstallTests(HostFixture host)
         command.CommandText = "SELECT count(*) FROM sqlite_master WHERE type = 'table' AND name IN ('CMSPage', 'CMSPageProduct', 'CMSPageCategory', " +
             "'CMSPageManufacturer', 'CMSPageComment', 'CMSPageTemplate', 'CMSPageGroup')";
         var tables = Convert.ToInt32(await command.ExecuteScalarAsync());
+        command.CommandText = "SELECT type FROM pragma_table_info('CMSPage') WHERE name = 'CommentCount'";
+        var commentCount = await command.ExecuteScalarAsync();
         var templates = tables == 7 ? sp.GetRequiredService<IRepository<CMSPageTemplate>>().Table.Count(t => t.Name == "Common") : 0;
         var widget = (await sp.GetRequiredService<ISettingService>().LoadSettingAsync<WidgetSettings>()).ActiveWidgetSystemNames.Contains("MelveVo.CMSManager");
         var messageTemplates = sp.GetRequiredService<IRepository<MessageTemplate>>().Table
@@ -39,7 +41,7 @@ public class InstallTests(HostFixture host)
             $"{messageTemplates} message templates, " +
             $"resources {sp.GetRequiredService<IRepository<LocaleStringResource>>().Table.Any(r => r.ResourceName == "Plugins.MelveVo.CMSManager.Admin.Menu.Header")}, " +
             $"permission {sp.GetRequiredService<IRepository<PermissionRecord>>().Table.Any(p => p.SystemName == "MelveVo.CMSManager")}, " +
-            $"root slug {sp.GetRequiredService<IRepository<UrlRecord>>().Table.Any(u => u.EntityName == nameof(CMSPageRoot) && u.Slug == "pages")}";
+            $"root slug {sp.GetRequiredService<IRepository<UrlRecord>>().Table.Any(u => u.EntityName == nameof(CMSPageRoot) && u.Slug == "pages")}, comment count {commentCount}";
     });
 
     private Task<CMSManagerSettings> LoadSettingsAsync() =>

@@ -36,6 +36,7 @@ public class PublicJobsTests(HostFixture host) : IAsyncLifetime
     {
         var last = _lastPageId;
         await sp.GetRequiredService<IRepository<CMSPageProduct>>().DeleteAsync(x => x.PageId > last);
+        await sp.GetRequiredService<IRepository<CMSPageCategory>>().DeleteAsync(x => x.PageId > last);
         await sp.GetRequiredService<IRepository<CMSPageComment>>().DeleteAsync(x => x.PageId > last);
         await sp.GetRequiredService<IRepository<CMSPageGroup>>().DeleteAsync(x => x.PageId > last || x.GroupId > last);
         await sp.GetRequiredService<IRepository<CMSPage>>().DeleteAsync(x => x.Id > last);
@@ -210,12 +211,13 @@ public class PublicJobsTests(HostFixture host) : IAsyncLifetime
     [Fact]
     public async Task SearchFindsPagesByName()
     {
-        await CreatePageAsync($"{_id}-findme");
+        await CreatePageAsync($"{_id}-findme", more: ["FullDescription", "Sorted\norderby date"]);
         await CreatePageAsync($"{_id}-other");
 
         var html = await GetAsync($"/pages/search?q={_id}-find");
 
         Assert.Contains($">{_id}-findme</a>", html);
+        Assert.Contains("<p>Sorted\norderby date</p>", html);
         Assert.DoesNotContain($"{_id}-other", html);
     }
 
@@ -274,11 +276,29 @@ public class PublicJobsTests(HostFixture host) : IAsyncLifetime
         await SetAsync(s => s.AllowNotRegisteredUsersToLeaveComments = true);
         Assert.Equal(HttpStatusCode.Redirect, (await CommentAsync(_guest, page, "From a guest")).StatusCode);
         Assert.Contains("<p>From a guest</p>", await GetAsync($"/{_id}-page"));
+        var draft = await CreatePageAsync($"{_id}-draft", more: ["AllowComments", true, "Published", false]);
+        Assert.Equal(HttpStatusCode.NotFound, (await CommentAsync(_guest, draft, "On a draft")).StatusCode);
+        Assert.Equal(0, await host.QueryAsync<CMSPageComment, int>(t => t.Count(c => c.PageId == draft)));
     }
 
     #endregion
 
     #region 22-26 Widgets, view components, top menu
+
+    [Fact]
+    public async Task RelatedPagesOfAProductListAPageLinkedToItAndToItsCategoryOnce()
+    {
+        var page = await CreatePageAsync($"{_id}-related");
+        var related = await Services(async sp =>
+        {
+            var productCategory = sp.GetRequiredService<IRepository<ProductCategory>>().Table.First();
+            var pageService = sp.GetRequiredService<IPageService>();
+            await pageService.InsertPageProductAsync(new CMSPageProduct { PageId = page, ProductId = productCategory.ProductId });
+            await pageService.InsertPageCategoryAsync(new CMSPageCategory { PageId = page, CategoryId = productCategory.CategoryId });
+            return await sp.GetRequiredService<IPageProcessingService>().GetRelatedPagesByProductIdAsync(productCategory.ProductId, 0, null);
+        });
+        Assert.Single(related, p => p.Id == page);
+    }
 
     [Fact]
     public async Task HomePageShowsPagesAndMoreBringsTheNextOnes()

@@ -8,7 +8,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Data
     {
         public override void MapEntity(CreateTableExpressionBuilder table)
         {
-            table.WithColumn(nameof(CMSPage.CommentCount)).AsString(400).Nullable()
+            table.WithColumn(nameof(CMSPage.CommentCount)).AsInt32().Nullable()
                 .WithColumn(nameof(CMSPage.Tags)).AsString(400).Nullable()
                 .WithColumn(nameof(CMSPage.Author)).AsString(100).Nullable()
                 .WithColumn(nameof(CMSPage.MetaTitle)).AsString(400).Nullable();

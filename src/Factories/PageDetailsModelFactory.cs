@@ -129,7 +129,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Factories
             jsonLdBuilder.Replace("\"\"{", "\"{");
             jsonLdBuilder.Replace("}\"\"", "}\"");
 
-            return Regex.Replace(jsonLdBuilder.ToString(), @",\s*(\}|\])", "");
+            return Regex.Replace(jsonLdBuilder.ToString(), @",\s*(\}|\])", "$1");
         }
 
         private string FixQuotes(string inputString, char quoteChar = '"')
@@ -507,7 +507,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Factories
 
                     if (!string.IsNullOrEmpty(fullDescription))
                     {
-                        var description = SanitizeJsonString(fullDescription);
+                        var description = fullDescription;
 
                         var sDescription = descriptionCharSize ?? _cmsManagerSettings.CharsInSmallDescription;
 
@@ -530,7 +530,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Factories
                 //prepare picture model
                 if (preparePictureModel)
                 {
-                    model.PictureModel = await PrepareDefaultPictureModelAsync(page, model.Name);
+                    model.PictureModel = await PrepareDefaultPictureModelAsync(page, model.Name, pageThumbPictureSize);
                 }
 
                 models.Add(model);
@@ -659,10 +659,11 @@ namespace MelveVo.Plugin.Misc.CMSManager.Factories
             sb.AppendLine("\"@type\": \"Organization\",");
             sb.AppendLine(string.Format("\"name\": \"{0}\",", FixQuotes(store.Name)));
             sb.AppendLine("\"logo\": {");
-            sb.AppendLine("\"@type\": \"ImageObject\",");
 
             var logoModel = await _commonModelFactory.PrepareLogoModelAsync();
-            if (logoModel != null && !string.IsNullOrWhiteSpace(logoModel.LogoPath))
+            var hasLogo = logoModel != null && !string.IsNullOrWhiteSpace(logoModel.LogoPath);
+            sb.AppendLine(hasLogo ? "\"@type\": \"ImageObject\"," : "\"@type\": \"ImageObject\"");
+            if (hasLogo)
                 sb.AppendLine(string.Format("\"url\": \"{0}\"", logoModel.LogoPath));
 
             sb.AppendLine("}");

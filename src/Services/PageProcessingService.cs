@@ -140,6 +140,9 @@ namespace MelveVo.Plugin.Misc.CMSManager.Services
                 }
             }
 
+            if (pages.Any(p => p.Id == page.Id))
+                return false;
+
             pages.Add(page);
 
             if (_cmsManagerSettings.ProductPagePagesPerPage > 0 && pages.Count >= _cmsManagerSettings.ProductPagePagesPerPage)

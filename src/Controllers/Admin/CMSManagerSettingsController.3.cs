@@ -124,7 +124,8 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
                 }
             }
             string savedMessage = await _localizationService.GetResourceAsync("CMSManager.Configuration.Saved");
-            SuccessNotification(savedMessage, true);
+            if (ModelState.IsValid)
+                SuccessNotification(savedMessage, true);
             return await Configure();
         }
     }

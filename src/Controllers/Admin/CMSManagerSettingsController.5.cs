@@ -29,6 +29,8 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
 {
     public partial class CMSManagerSettingsController : BaseAdminController
     {
+        [CheckPermission("MelveVo.CMSManager")]
+        [HttpPost]
         public async virtual Task<IActionResult> Import()
         {
             int productId1 = 0;
@@ -172,10 +174,13 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
             await _pageService.InsertPageGroupAsync(new CMSPageGroup() { PageId = ruPage1.Id, GroupId = groupRu.Id, DisplayOrder = 1 });
             await _pageService.InsertPageGroupAsync(new CMSPageGroup() { PageId = ruPage1.Id, GroupId = groupFooterRu.Id, DisplayOrder = 1 });
 
-            await _pageService.InsertPageProductAsync(new CMSPageProduct() { ProductId = productId1, PageId = ruPage1.Id, DisplayOrder = 1 });
-            await _pageService.InsertPageProductAsync(new CMSPageProduct() { ProductId = productId2, PageId = ruPage1.Id, DisplayOrder = 1 });
+            if (productId1 > 0)
+                await _pageService.InsertPageProductAsync(new CMSPageProduct() { ProductId = productId1, PageId = ruPage1.Id, DisplayOrder = 1 });
+            if (productId2 > 0)
+                await _pageService.InsertPageProductAsync(new CMSPageProduct() { ProductId = productId2, PageId = ruPage1.Id, DisplayOrder = 1 });
 
-            await _pageService.InsertPageCategoryAsync(new CMSPageCategory() { CategoryId = categoryId1, PageId = ruPage1.Id, DisplayOrder = 1 });
+            if (categoryId1 > 0)
+                await _pageService.InsertPageCategoryAsync(new CMSPageCategory() { CategoryId = categoryId1, PageId = ruPage1.Id, DisplayOrder = 1 });
 
             int p2Img_id = 0;
             try
@@ -210,10 +215,13 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
             cmsPages.Add(enPage1);
             await _pageService.InsertPageGroupAsync(new CMSPageGroup() { PageId = enPage1.Id, GroupId = groupRu.Id, DisplayOrder = 0 });
 
-            await _pageService.InsertPageProductAsync(new CMSPageProduct() { ProductId = productId2, PageId = enPage1.Id, DisplayOrder = 1 });
-            await _pageService.InsertPageProductAsync(new CMSPageProduct() { ProductId = productId3, PageId = enPage1.Id, DisplayOrder = 1 });
+            if (productId2 > 0)
+                await _pageService.InsertPageProductAsync(new CMSPageProduct() { ProductId = productId2, PageId = enPage1.Id, DisplayOrder = 1 });
+            if (productId3 > 0)
+                await _pageService.InsertPageProductAsync(new CMSPageProduct() { ProductId = productId3, PageId = enPage1.Id, DisplayOrder = 1 });
 
-            await _pageService.InsertPageCategoryAsync(new CMSPageCategory() { CategoryId = categoryId2, PageId = enPage1.Id, DisplayOrder = 1 });
+            if (categoryId2 > 0)
+                await _pageService.InsertPageCategoryAsync(new CMSPageCategory() { CategoryId = categoryId2, PageId = enPage1.Id, DisplayOrder = 1 });
 
             int page_2_img_id = 0;
             try
@@ -248,7 +256,8 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
             cmsPages.Add(xmlRu);
             await _pageService.InsertPageGroupAsync(new CMSPageGroup() { PageId = xmlRu.Id, GroupId = groupRu.Id, DisplayOrder = 1 });
 
-            await _pageService.InsertPageProductAsync(new CMSPageProduct() { ProductId = productId4, PageId = xmlRu.Id, DisplayOrder = 1 });
+            if (productId4 > 0)
+                await _pageService.InsertPageProductAsync(new CMSPageProduct() { ProductId = productId4, PageId = xmlRu.Id, DisplayOrder = 1 });
 
             foreach (var item in cmsPages)
             {

@@ -137,6 +137,7 @@ public partial class CMSManagerSettingsController : BaseAdminController
         return productsFoldersAndSlash + "" + template;
     }
 
+    [HttpPost]
     [CheckPermission("MelveVo.CMSManager")]
     public IActionResult ClearLogFile()
     {

@@ -436,6 +436,7 @@ public class CMSPageAdminController : BaseAdminController
         return Json(model);
     }
 
+    [HttpPost]
     [CheckPermission("MelveVo.CMSManager")]
     public async Task<IActionResult> ProductDelete(int id)
     {
@@ -447,6 +448,7 @@ public class CMSPageAdminController : BaseAdminController
         return new NullJsonResult();
     }
 
+    [HttpPost]
     [CheckPermission("MelveVo.CMSManager")]
     public async Task<IActionResult> ProductUpdate(PageProductModel model)
     {
@@ -508,6 +510,7 @@ public class CMSPageAdminController : BaseAdminController
         return Json(model);
     }
 
+    [HttpPost]
     [CheckPermission("MelveVo.CMSManager")]
     public async Task<IActionResult> CategoryDelete(int id)
     {
@@ -519,6 +522,7 @@ public class CMSPageAdminController : BaseAdminController
         return new NullJsonResult();
     }
 
+    [HttpPost]
     [CheckPermission("MelveVo.CMSManager")]
     public async Task<IActionResult> CategoryUpdate(PageCategoryModel model)
     {
@@ -531,6 +535,7 @@ public class CMSPageAdminController : BaseAdminController
         return new NullJsonResult();
     }
 
+    [HttpPost]
     [CheckPermission("MelveVo.CMSManager")]
     public async Task<IActionResult> CategoryInsert(PageCategoryModel model)
     {
@@ -558,6 +563,7 @@ public class CMSPageAdminController : BaseAdminController
         return Json(model);
     }
 
+    [HttpPost]
     [CheckPermission("MelveVo.CMSManager")]
     public async Task<IActionResult> ManufacturerDelete(int id)
     {
@@ -569,6 +575,7 @@ public class CMSPageAdminController : BaseAdminController
         return new NullJsonResult();
     }
 
+    [HttpPost]
     [CheckPermission("MelveVo.CMSManager")]
     public async Task<IActionResult> ManufacturerUpdate(PageManufacturerModel model)
     {
@@ -581,6 +588,7 @@ public class CMSPageAdminController : BaseAdminController
         return new NullJsonResult();
     }
 
+    [HttpPost]
     [CheckPermission("MelveVo.CMSManager")]
     public async Task<IActionResult> ManufacturerInsert(PageManufacturerModel model)
     {
@@ -606,6 +614,7 @@ public class CMSPageAdminController : BaseAdminController
         return Json(model);
     }
 
+    [HttpPost]
     [CheckPermission("MelveVo.CMSManager")]
     public async Task<IActionResult> ChildSimplePageDelete(int id)
     {
@@ -616,6 +625,7 @@ public class CMSPageAdminController : BaseAdminController
         return new NullJsonResult();
     }
 
+    [HttpPost]
     [CheckPermission("MelveVo.CMSManager")]
     public async Task<IActionResult> ChildSimplePageUpdate(ChildSimplePageModel model)
     {
@@ -639,6 +649,7 @@ public class CMSPageAdminController : BaseAdminController
         return Json(model);
     }
 
+    [HttpPost]
     [CheckPermission("MelveVo.CMSManager")]
     public async Task<IActionResult> ChildGroupedPageDelete(int id)
     {
@@ -649,6 +660,7 @@ public class CMSPageAdminController : BaseAdminController
         await _pageService.UpdatePageAsync(page);
         return new NullJsonResult();
     }
+    [HttpPost]
     [CheckPermission("MelveVo.CMSManager")]
     public async Task<IActionResult> ChildGroupedPageUpdate(ChildGroupedPageModel model)
     {
@@ -670,6 +682,7 @@ public class CMSPageAdminController : BaseAdminController
         return Json(model);
     }
 
+    [HttpPost]
     [CheckPermission("MelveVo.CMSManager")]
     public async Task<IActionResult> ParentGroupedPageDelete(int id)
     {
@@ -680,6 +693,7 @@ public class CMSPageAdminController : BaseAdminController
         return new NullJsonResult();
     }
 
+    [HttpPost]
     [CheckPermission("MelveVo.CMSManager")]
     public async Task<IActionResult> ParentGroupedPageUpdate(ChildGroupedPageModel model)
     {

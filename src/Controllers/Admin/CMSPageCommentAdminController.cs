@@ -100,6 +100,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
             return Json(dataset);
         }
 
+        [HttpPost]
         [CheckPermission("MelveVo.CMSManager")]
         public async Task<IActionResult> CommentDelete(int id)
         {

@@ -297,7 +297,7 @@ public class PageModelFactory : IPageModelFactory
             model.Locales = await _localizedModelFactory.PrepareLocalizedModelsAsync(localizedModelConfiguration);
 
             //prepare available page templates
-            model.NumberOfAvailableGroups = (await _pageService.GetAllPagesAsync("", 0, 0, 0, 0, 0, 0, 0, int.MaxValue - 1, 0, null, true)).Count;
+            model.NumberOfAvailableGroups = (await _pageService.GetAllPagesAsync("", 10, 0, 0, 0, 0, 0, 0, 1, 0, null, true)).TotalCount;
             var templates = await _pageTemplateService.GetAllPageTemplatesAsync();
 
             foreach (var simpleTemplate in templates)
