@@ -33,7 +33,6 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;
-using Microsoft.Extensions.Primitives;
 
 namespace MelveVo.Plugin.Misc.CMSManager.Controllers
 {
@@ -139,12 +138,11 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers
             {
                 var pages = await _pageProcessingService.GetPagesDisplayedOnHomePageAsync(store.Id, customer, pagenomer - 1, pageSize,
                 PageSortingEnum.PublishedDesc);
-                var cachePages = new HomePagePagesCacheModel
+                return new HomePagePagesCacheModel
                 {
                     Pages = (await _pageDetailsModelFactory.PreparePageOverviewModelsAsync(pages, preparePictureModel: true)).ToList(),
                     TotalCount = pages.TotalCount
                 };
-                return cachePages;
             });
             var model = new PagePagingFilteringModel { PageNumber = pagenomer };
             if (model.PageSize <= 0) model.PageSize = pageSize;
@@ -183,9 +181,9 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers
                 return RedirectToRoute("Homepage");
 
             var rootPageSeName = await _pageProcessingService.GetRootSeNameAsync();
-            var RootSeName = RedirectIfSlugCaseMismatch(Url.RouteUrl(CMSManagerDefaults.RootRouteName, new { rootSeName = rootPageSeName }));
-            if (RootSeName != null)
-                return RootSeName;
+            var caseRedirect = RedirectIfSlugCaseMismatch(Url.RouteUrl(CMSManagerDefaults.RootRouteName, new { rootSeName = rootPageSeName }));
+            if (caseRedirect != null)
+                return caseRedirect;
             var model = await _pageDetailsModelFactory.PrepareGroupedPageDetailsModelAsync(null, null, command);
             var themeTemplate = await _pageDetailsModelFactory.PreparePageTemplateViewPathAsync(null);
             var viewPath = await ResolveViewPathHelper.GetThemesPathAsync("Themes/" + themeTemplate);
@@ -198,7 +196,6 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers
             {
                 await WriteLog("PageDetailsSlug==>" + SeName);
             }
-            var _urlRecordService = EngineContext.Current.Resolve<IUrlRecordService>();
             //find/resolve pageId in SeName
             string slug = SeName;
             if (!string.IsNullOrEmpty(slug) && slug.Contains('/'))
@@ -234,9 +231,9 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers
             //ensure this URL record points to proper language, and that we're on it.
             if (urlRecord.LanguageId != (await workContext.GetWorkingLanguageAsync()).Id)
             {
-                var workinglanguageservice = EngineContext.Current.Resolve<ILanguageService>();
+                var languageService = EngineContext.Current.Resolve<ILanguageService>();
                 //redirect                    
-                var alternativeLanguage = await workinglanguageservice.GetLanguageByIdAsync(urlRecord.LanguageId);
+                var alternativeLanguage = await languageService.GetLanguageByIdAsync(urlRecord.LanguageId);
                 if (alternativeLanguage != null && alternativeLanguage.Published)
                 {
                     await workContext.SetWorkingLanguageAsync(alternativeLanguage);
@@ -271,8 +268,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers
             var page = await _pageService.GetPageByIdAsync(pageId);
             if (page == null || page.Deleted)
                 return RedirectToRoute(CMSManagerDefaults.RootRouteName, new { rootSeName = await _pageProcessingService.GetRootSeNameAsync() });
-            StringValues val = this.HttpContext.Request.Query[NopRoutingDefaults.RouteValue.ViewMode];
-            var printerview = val.ToString();
+            var printerview = this.HttpContext.Request.Query[NopRoutingDefaults.RouteValue.ViewMode].ToString();
             if (ShowDebugInfo)
             {
                 await WriteLog($"pageId:{page.Id}-{page.Name}-printerview:{printerview}");
@@ -335,9 +331,9 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers
         public async Task<IActionResult> Search(string rootSeName, PageSearchModel model, PagePagingFilteringModel command)
         {
             var rootPageSeName = await _pageProcessingService.GetRootSeNameAsync();
-            var RootSeName = RedirectIfSlugCaseMismatch(Url.RouteUrl("CMSManagerSearch", new { rootSeName = rootPageSeName }));
-            if (RootSeName != null)
-                return RootSeName;
+            var caseRedirect = RedirectIfSlugCaseMismatch(Url.RouteUrl("CMSManagerSearch", new { rootSeName = rootPageSeName }));
+            if (caseRedirect != null)
+                return caseRedirect;
 
             if (command.PageSize <= 0) command.PageSize = _CMSManagerSettings.PageSize;
             if (command.PageNumber <= 0) command.PageNumber = 1;
@@ -353,7 +349,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers
             var allowedCustomerRolesIds = await _customerService.GetCustomerRoleIdsAsync(customer);
 
             //page groups
-            var pageGroups = await _pageService.GetAllPagesAsync("", 10, 0, 0, 0, 0, 0, 0, int.MaxValue - 1,
+            var pageGroups = await _pageService.GetAllPagesAsync("", (int)PageType.GroupedPage, 0, 0, 0, 0, 0, 0, int.MaxValue - 1,
                 store.Id, customer, false);
             if (pageGroups.Any())
             {
@@ -371,30 +367,30 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers
             }
 
             IPagedList<CMSPage> pages = new PagedList<CMSPage>(new List<CMSPage>(), 0, 1);
-            if (Request.Query.TryGetValue("q", out var cids))
+            if (Request.Query.TryGetValue("q", out _))
             {
                 var minimumLength = _CMSManagerSettings.PageSearchTermMinimumLength;
                 if (model.q.Length < minimumLength)
                     model.Warning = string.Format(await _localizationService.GetResourceAsync("CMS.Search.SearchTermMinimumLengthIsNCharacters"), minimumLength);
                 else
                 {
-                    var categoryIds = new List<int> ();
-                    bool searchInPostNameLabel = _CMSManagerSettings.SearchInBodyByDefault;
+                    var pageGroupIds = new List<int> ();
+                    bool searchDescriptions = _CMSManagerSettings.SearchInBodyByDefault;
                     if (model.adv)
                     {
-                        searchInPostNameLabel = model.sid;
+                        searchDescriptions = model.sid;
                         if (model.cid > 0)
                         {
-                            categoryIds.Add(model.cid);
+                            pageGroupIds.Add(model.cid);
                             //include subcategories
                             if (model.isc)
-                                categoryIds.AddRange(GetChildPageGroupIds(model.cid, pageGroups.ToList()));
+                                pageGroupIds.AddRange(GetChildPageGroupIds(model.cid, pageGroups.ToList()));
                         }   
                     }
                     
-                    var workcurrentlangId = await _workContext.GetWorkingLanguageAsync();
-                    pages = await _pageService.SearchPagesAsync(model.q, searchInPostNameLabel, categoryIds,
-                                storeId: store.Id, customer: customer, pageIndex: command.PageNumber - 1, pageSize: command.PageSize, orderBy: (PageSortingEnum)command.OrderBy,languageId: workcurrentlangId.Id);
+                    var workingLanguage = await _workContext.GetWorkingLanguageAsync();
+                    pages = await _pageService.SearchPagesAsync(model.q, searchDescriptions, pageGroupIds,
+                                storeId: store.Id, customer: customer, pageIndex: command.PageNumber - 1, pageSize: command.PageSize, orderBy: (PageSortingEnum)command.OrderBy,languageId: workingLanguage.Id);
                     model.Pages = (await _pageDetailsModelFactory.PreparePageOverviewModelsAsync(pages, true)).ToList();
 
                     model.NoResults = !model.Pages.Any();
@@ -429,8 +425,8 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers
             if (!await _storeMappingService.AuthorizeAsync(page))
                 return InvokeHttp404();
 
-            var customer = _workContext.GetCurrentCustomerAsync();
-            if (await _customerService.IsGuestAsync(await customer) && !_CMSManagerSettings.AllowNotRegisteredUsersToLeaveComments)
+            var customerTask = _workContext.GetCurrentCustomerAsync();
+            if (await _customerService.IsGuestAsync(await customerTask) && !_CMSManagerSettings.AllowNotRegisteredUsersToLeaveComments)
             {
                 ModelState.AddModelError("", await _localizationService.GetResourceAsync("CMS.Comments.OnlyRegisteredUsersLeaveComments"));
             }
@@ -446,7 +442,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers
                 var comment = new CMSPageComment
                 {
                     PageId = page.Id,
-                    CustomerId = (await customer).Id,
+                    CustomerId = (await customerTask).Id,
                     CommentText = model.AddNewComment.CommentText,                    
                     CreatedOnUtc = DateTime.UtcNow
                 };
@@ -470,7 +466,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers
                 //That' why we reload the page
                 TempData["nop.CMSPage.addcomment.result"] = await _localizationService.GetResourceAsync("CMS.Comments.SuccessfullyAdded");
 
-                var pageUrl = await _pageProcessingService.GetPageUrlPathAsync(page, (await _storeContext.GetCurrentStoreAsync()).Id, await customer);
+                var pageUrl = await _pageProcessingService.GetPageUrlPathAsync(page, (await _storeContext.GetCurrentStoreAsync()).Id, await customerTask);
                 return RedirectToRoute("CMSPageDetails", new { SeName = pageUrl });
             }
 
@@ -486,9 +482,9 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers
             if (!_CMSManagerSettings.Enabled)
                 return RedirectToRoute("Homepage");
             var rootPageSeName = await _pageProcessingService.GetRootSeNameAsync();
-            var RootSeName = RedirectIfSlugCaseMismatch(Url.RouteUrl("CMSManagerByTag", new { rootSeName = rootPageSeName, tag= command.Tag }));
-            if (RootSeName != null)
-                return RootSeName;
+            var caseRedirect = RedirectIfSlugCaseMismatch(Url.RouteUrl("CMSManagerByTag", new { rootSeName = rootPageSeName, tag= command.Tag }));
+            if (caseRedirect != null)
+                return caseRedirect;
             if (ShowDebugInfo)
             {
                 await WriteLog($"Tag:{command.Tag}-PageNumber:{command.PageNumber}-PageSize:{command.PageSize}");

@@ -40,8 +40,6 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
             model.RootSeName = await _urlRecordService.GetSeNameAsync(CMSManagerDefaults.RootEntityId, CMSManagerDefaults.EntityName, 0, true, false);
             if (model.PageSearchTermMinimumLength == 0)
                 model.PageSearchTermMinimumLength = 3;
-            if (model.PageSearchTermMinimumLength == 0)
-                model.PageSearchTermMinimumLength = 3;
             if (model.HomePageCMSPagesPerPage == 0)
                 model.HomePageCMSPagesPerPage = 4;
 

@@ -32,7 +32,7 @@ public partial class CMSManagerSettingsController : BaseAdminController
     {
         protected async Task<CMSPage> CreateGroupedPageAsync(string name, int parentPageId, int pageTemplateId)
         {
-            var model = new CMSPage
+            var page = new CMSPage
             {
                 Name = name,
                 PageType = PageType.GroupedPage,
@@ -44,28 +44,27 @@ public partial class CMSManagerSettingsController : BaseAdminController
                 PageTemplateId = pageTemplateId
             };
 
-            await _pageService.InsertPageAsync(model);
+            await _pageService.InsertPageAsync(page);
 
             if (name == "")
                 name = "Grouped Pages";
 
             // Generate slug
-            var urlRecord = _urlRecordRepository;
             var slug = new UrlRecord
             {
-                EntityId = model.Id,
+                EntityId = page.Id,
                 EntityName = "CMSPage",
                 LanguageId = 0,
                 IsActive = true
             };
             slug.Slug = await _urlRecordService.ValidateSeNameAsync(
-                model,
+                page,
                 "", // no explicit slug
                 name,
                 true
             );
-            await urlRecord.InsertAsync(slug, true);
+            await _urlRecordRepository.InsertAsync(slug, true);
 
-            return model;
+            return page;
         }
     }

@@ -122,10 +122,10 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
 
             var wideTemplate = _pageTemplateRepository.Table.FirstOrDefault(x => x.PageTypeId == (int)PageType.SimplePage);
             var template = _pageTemplateRepository.Table.FirstOrDefault(x => x.PageTypeId == (int)PageType.GroupedPage);
-            var _pictureService = EngineContext.Current.Resolve<IPictureService>();
+            var pictureService = EngineContext.Current.Resolve<IPictureService>();
 
             var importFolderName = EngineContext.Current.Resolve<INopFileProvider>().MapPath(PluginLog.Folder + "/cmsmanager_wrc");
-            int page_1_img_id = 0;
+            int ruPage1PictureId = 0;
 
             await CreateGroupedPageAsync("", 0, template.Id);
             var rootGroup = await CreateGroupedPageAsync("", 0, template.Id);
@@ -143,12 +143,12 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
 
             try
             {
-                var p1Img = await _pictureService.InsertPictureAsync(await _fileProvider.ReadAllBytesAsync(importFolderName + "/banner_images_form_you.webp"), MimeTypes.ImageWebp, await _pictureService.GetPictureSeNameAsync("news_about_banking_services"));
-                page_1_img_id = p1Img.Id;
+                var p1Img = await pictureService.InsertPictureAsync(await _fileProvider.ReadAllBytesAsync(importFolderName + "/banner_images_form_you.webp"), MimeTypes.ImageWebp, await pictureService.GetPictureSeNameAsync("news_about_banking_services"));
+                ruPage1PictureId = p1Img.Id;
             }
             catch
             {
-                page_1_img_id = 0;
+                ruPage1PictureId = 0;
             }
 
             var ruPage1 = new CMSPage()
@@ -161,7 +161,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
                 MetaDescription = NopPageHelper.DEFAULT_TEXT,
                 MetaTitle = "QUESTIONS TO BE RESOLVED IN FOREIGN ECONOMIC ACTIVITY",
                 Published = true,
-                PictureId = page_1_img_id,
+                PictureId = ruPage1PictureId,
                 CreatedOnUtc = DateTime.UtcNow,
                 UpdatedOnUtc = DateTime.UtcNow,
                 DateUtc = DateTime.UtcNow,
@@ -182,15 +182,15 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
             if (categoryId1 > 0)
                 await _pageService.InsertPageCategoryAsync(new CMSPageCategory() { CategoryId = categoryId1, PageId = ruPage1.Id, DisplayOrder = 1 });
 
-            int p2Img_id = 0;
+            int enPage1PictureId = 0;
             try
             {
-                var p2Img = await _pictureService.InsertPictureAsync(await _fileProvider.ReadAllBytesAsync(importFolderName + "/banner_images_form_you.webp"), MimeTypes.ImageWebp, await _pictureService.GetPictureSeNameAsync("news_about_banking_services"));
-                p2Img_id = p2Img.Id;
+                var p2Img = await pictureService.InsertPictureAsync(await _fileProvider.ReadAllBytesAsync(importFolderName + "/banner_images_form_you.webp"), MimeTypes.ImageWebp, await pictureService.GetPictureSeNameAsync("news_about_banking_services"));
+                enPage1PictureId = p2Img.Id;
             }
             catch
             {
-                p2Img_id = 0;
+                enPage1PictureId = 0;
             }
 
             var enPage1 = new CMSPage()
@@ -203,7 +203,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
                 MetaDescription = NopPageHelper.DEFAULT_TEXT,
                 MetaTitle = "QUESTIONS TO BE RESOLVED IN BUSINESS ACTIVITIES",
                 Published = true,
-                PictureId = p2Img_id,
+                PictureId = enPage1PictureId,
                 CreatedOnUtc = DateTime.UtcNow,
                 UpdatedOnUtc = DateTime.UtcNow,
                 DateUtc = DateTime.UtcNow,
@@ -223,15 +223,15 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
             if (categoryId2 > 0)
                 await _pageService.InsertPageCategoryAsync(new CMSPageCategory() { CategoryId = categoryId2, PageId = enPage1.Id, DisplayOrder = 1 });
 
-            int page_2_img_id = 0;
+            int xmlRuPictureId = 0;
             try
             {
-                var p2Img = await _pictureService.InsertPictureAsync(await _fileProvider.ReadAllBytesAsync(importFolderName + "/prc_update_2026.webp"), MimeTypes.ImageWebp, await _pictureService.GetPictureSeNameAsync("news_about_banking_services"));
-                page_2_img_id = p2Img.Id;
+                var p2Img = await pictureService.InsertPictureAsync(await _fileProvider.ReadAllBytesAsync(importFolderName + "/prc_update_2026.webp"), MimeTypes.ImageWebp, await pictureService.GetPictureSeNameAsync("news_about_banking_services"));
+                xmlRuPictureId = p2Img.Id;
             }
             catch
             {
-                page_2_img_id = 0;
+                xmlRuPictureId = 0;
             }
 
             var xmlRu = new CMSPage()
@@ -244,7 +244,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
                 MetaDescription = NopPageHelper.DEFAULT_TEXT,
                 MetaTitle = "XML НАСТРОЙКА СПЕЦИФИКАЦИИ PRODUCT FEED ДЛЯ GOOGLE MERCHANT CENTER ПОИСКА, SHOPPING И ВИДЕО",
                 Published = true,
-                PictureId = page_2_img_id,
+                PictureId = xmlRuPictureId,
                 CreatedOnUtc = DateTime.UtcNow,
                 UpdatedOnUtc = DateTime.UtcNow,
                 DateUtc = DateTime.UtcNow,

@@ -115,7 +115,7 @@ public partial class CMSManagerSettingsController : BaseAdminController
     #endregion
 
     #region Methods
-    private static string NewUrlFromOldWithPageReplacement(string? oldURL, string name, string template)
+    private static string NewUrlFromOldWithPageReplacement(string? oldURL, string oldSeName, string newSeName)
     {
         if (string.IsNullOrWhiteSpace(oldURL))
         {
@@ -125,16 +125,16 @@ public partial class CMSManagerSettingsController : BaseAdminController
         //Trim the URL
         string tidiedUrl = oldURL.TrimEnd('/');
 
-        string pageURLProduct = "" + name;
+        string oldSegment = "" + oldSeName;
 
-        if (!tidiedUrl.EndsWith(pageURLProduct, StringComparison.InvariantCultureIgnoreCase))
+        if (!tidiedUrl.EndsWith(oldSegment, StringComparison.InvariantCultureIgnoreCase))
         {
             return oldURL;
         }
 
-        string productsFoldersAndSlash = tidiedUrl.Substring(0, tidiedUrl.Length - pageURLProduct.Length);
+        string urlPrefix = tidiedUrl.Substring(0, tidiedUrl.Length - oldSegment.Length);
 
-        return productsFoldersAndSlash + "" + template;
+        return urlPrefix + newSeName;
     }
 
     [HttpPost]

@@ -107,13 +107,13 @@ public class CMSPageAdminController : BaseAdminController
             await _allaVex.LogMessageAsync(message);
     }
     #region Utilities
-    private void ErrorNotification(string message, bool persistForTheNextRequest = true)
+    private void ErrorNotification(string message, bool encode = true)
     {
-        _notificationService.ErrorNotification(message, persistForTheNextRequest);
+        _notificationService.ErrorNotification(message, encode);
     }
-    private void SuccessNotification(string message, bool persistForTheNextRequest = true)
+    private void SuccessNotification(string message, bool encode = true)
     {
-        _notificationService.SuccessNotification(message, persistForTheNextRequest);
+        _notificationService.SuccessNotification(message, encode);
     }
     private async Task UpdatePageAclsAsync(CMSPage page, PageModel model)
     {
@@ -164,8 +164,7 @@ public class CMSPageAdminController : BaseAdminController
 
     private string GetViewPath(string action)
     {
-        string Path =  PluginLog.Folder + $"Views/CMSPage/{action+".cshtml"}";
-        return Path;
+        return PluginLog.Folder + $"Views/CMSPage/{action+".cshtml"}";
     }
 
     private async Task PreparePosibleLicense()
@@ -208,7 +207,7 @@ public class CMSPageAdminController : BaseAdminController
     public async Task<IActionResult> Create()
     {
         //prepare model
-        var model = new PageModel { PageTypeId = 5, IncludeInSitemap = true, DateUtc = DateTime.UtcNow };
+        var model = new PageModel { PageTypeId = (int)PageType.SimplePage, IncludeInSitemap = true, DateUtc = DateTime.UtcNow };
         model = await _pageModelFactory.PreparePageModelAsync(model, null, false);
         await PreparePosibleLicense();
         return View(GetViewPath("Create"), model);
@@ -407,8 +406,7 @@ public class CMSPageAdminController : BaseAdminController
         if (page == null)
             return RedirectToAction("List");
 
-        var pictureId = page.PictureId;
-        var picture = await _pictureService.GetPictureByIdAsync(pictureId);
+        var picture = await _pictureService.GetPictureByIdAsync(page.PictureId);
         if (picture != null)
             await _pictureService.DeletePictureAsync(picture);
 

@@ -43,14 +43,14 @@ namespace MelveVo.Plugin.Misc.CMSManager.Controllers.Admin
                 await _allaVex.LogMessageAsync(message);
         }
 
-        private void ShowError(string message, bool ShowNotAfterRedirect = true)
+        private void ShowError(string message, bool encode = true)
         {
-            _notificationService.ErrorNotification(message: message, encode: ShowNotAfterRedirect);
+            _notificationService.ErrorNotification(message: message, encode: encode);
         }
 
-        private void ShowSuccess(string message, bool ShowNotAfterRedirect = true)
+        private void ShowSuccess(string message, bool encode = true)
         {
-            _notificationService.SuccessNotification(message, ShowNotAfterRedirect);
+            _notificationService.SuccessNotification(message, encode);
         }
 
         private string GetViewPath(string viewName)
