@@ -24,12 +24,12 @@ public partial interface IPageDetailsModelFactory
     /// </summary>
     /// <param name="pages">List of page</param>
     /// <param name="preparePictureModel">Whether to prepare the picture model</param>
-    /// <param name="productThumbPictureSize">Product thumb picture size (longest side); pass null to use the default value of media settings</param>
+    /// <param name="pageThumbPictureSize">Page thumb picture size (longest side); pass null to use the default value of media settings</param>
     /// <param name="descriptionCharSize">Page Description prepared for header</param>
     /// <returns>List of the page overview model</returns>
     Task<IEnumerable<PageOverviewModel>> PreparePageOverviewModelsAsync(IEnumerable<CMSPage> pages,
         bool preparePictureModel = true,
-        int? productThumbPictureSize = null, int? descriptionCharSize = null);
+        int? pageThumbPictureSize = null, int? descriptionCharSize = null);
 
     /// <summary>
     /// Prepare the page navigation model

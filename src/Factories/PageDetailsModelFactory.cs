@@ -137,9 +137,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Factories
             if (string.IsNullOrEmpty(inputString))
                 return inputString;
 
-            inputString = inputString.Replace(quoteChar, ' ');//replace " with one space
-
-            return inputString;
+            return inputString.Replace(quoteChar, ' ');//replace " with one space
         }
 
         private async Task<PictureModel> PrepareDefaultPictureModelAsync(CMSPage page, string name, int? pageThumbPictureSize = null)
@@ -153,11 +151,11 @@ namespace MelveVo.Plugin.Misc.CMSManager.Factories
             var cacheKey = _staticCacheManager.PrepareKeyForDefaultCache(ModelCacheEventConsumer.PageDefaultPictureModelKey, page,
                 pictureSize, await _workContext.GetWorkingLanguageAsync(), _webHelper.IsCurrentConnectionSecured(), await _storeContext.GetCurrentStoreAsync());
 
-            var defaultPictureModel = await _staticCacheManager.GetAsync(cacheKey, async () =>
+            return await _staticCacheManager.GetAsync(cacheKey, async () =>
             {
                 var picture = await _pictureService.GetPictureByIdAsync(page.PictureId);
 
-                var pictureModel = new PictureModel
+                return new PictureModel
                 {
                     FullSizeImageUrl = (await _pictureService.GetPictureUrlAsync(picture, 0, true, null, PictureType.Entity))
                     .Url,
@@ -165,11 +163,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Factories
                     Title = string.Format(await _localizationService.GetResourceAsync("NopCMS.Default.Picture.TitleAttribute"), name),
                     AlternateText = string.Format(await _localizationService.GetResourceAsync("NopCMS.Default.Picture.AlternateTextAttribute"), name)
                 };
-
-                return pictureModel;
             });
-
-            return defaultPictureModel;
         }
 
         #endregion
@@ -321,11 +315,11 @@ namespace MelveVo.Plugin.Misc.CMSManager.Factories
                     //get default page group
                     if (page.PageType == PageType.SimplePage)
                     {
-                        var rootPageId = await _pageProcessingService.GetDefaultPageGroupAsync(page, store.Id, customer);
-                        if (rootPageId == 0)
+                        var defaultGroupPageId = await _pageProcessingService.GetDefaultPageGroupAsync(page, store.Id, customer);
+                        if (defaultGroupPageId == 0)
                             return model;
 
-                        currentPage = await _pageService.GetPageByIdAsync(rootPageId);
+                        currentPage = await _pageService.GetPageByIdAsync(defaultGroupPageId);
 
                         if (currentPage == null)
                             return model;
@@ -507,23 +501,19 @@ namespace MelveVo.Plugin.Misc.CMSManager.Factories
 
                     if (!string.IsNullOrEmpty(fullDescription))
                     {
-                        var description = fullDescription;
+                        var maxDescriptionLength = descriptionCharSize ?? _cmsManagerSettings.CharsInSmallDescription;
 
-                        var sDescription = descriptionCharSize ?? _cmsManagerSettings.CharsInSmallDescription;
-
-                        if (sDescription <= 0)
-                            sDescription = 240;
-
-                        string resultDescription = description;
+                        if (maxDescriptionLength <= 0)
+                            maxDescriptionLength = 240;
 
                         var i = 0;
-                        if (resultDescription.Length >= sDescription)
-                            i = resultDescription.IndexOf(' ', sDescription);
+                        if (fullDescription.Length >= maxDescriptionLength)
+                            i = fullDescription.IndexOf(' ', maxDescriptionLength);
 
                         if (i > 0)
-                            model.ShortDescription = resultDescription.Substring(0, i) + "...";
+                            model.ShortDescription = fullDescription.Substring(0, i) + "...";
                         else
-                            model.ShortDescription = resultDescription;
+                            model.ShortDescription = fullDescription;
                     }
                 }
 
@@ -594,22 +584,22 @@ namespace MelveVo.Plugin.Misc.CMSManager.Factories
                 foreach (var pageComment in (await _pageCommentService.GetAllPageCommentsAsync(0, page.Id, 0, int.MaxValue - 1))
                     .OrderBy(pr => pr.CreatedOnUtc))
                 {
-                    var customerPageComment = await _customerService.GetCustomerByIdAsync(pageComment.CustomerId);
+                    var commentCustomer = await _customerService.GetCustomerByIdAsync(pageComment.CustomerId);
 
                     var pageCommentModel = new PageCommentModel
                     {
                         Id = pageComment.Id,
                         CustomerId = pageComment.CustomerId,
-                        CustomerName = customerPageComment == null ? await _localizationService.GetResourceAsync("Customer.Guest") : await _customerService.FormatUsernameAsync(customerPageComment),
+                        CustomerName = commentCustomer == null ? await _localizationService.GetResourceAsync("Customer.Guest") : await _customerService.FormatUsernameAsync(commentCustomer),
                         CommentText = pageComment.CommentText,
                         CreatedOn = await _dateTimeHelper.ConvertToUserTimeAsync(pageComment.CreatedOnUtc, DateTimeKind.Utc),
-                        AllowViewingProfiles = _customerSettings.AllowViewingProfiles && customerPageComment != null && !await _customerService.IsGuestAsync(customerPageComment)
+                        AllowViewingProfiles = _customerSettings.AllowViewingProfiles && commentCustomer != null && !await _customerService.IsGuestAsync(commentCustomer)
                     };
 
-                    if (_customerSettings.AllowCustomersToUploadAvatars && customerPageComment != null)
+                    if (_customerSettings.AllowCustomersToUploadAvatars && commentCustomer != null)
                     {
                         var customerAvatarUrl = await _pictureService.GetPictureUrlAsync(
-                                await _genericAttributeService.GetAttributeAsync<int>(customerPageComment, NopCustomerDefaults.AvatarPictureIdAttribute),
+                                await _genericAttributeService.GetAttributeAsync<int>(commentCustomer, NopCustomerDefaults.AvatarPictureIdAttribute),
                                 _mediaSettings.AvatarPictureSize,
                                 _customerSettings.DefaultAvatarEnabled,
                                 defaultPictureType: PictureType.Avatar);
@@ -684,10 +674,10 @@ namespace MelveVo.Plugin.Misc.CMSManager.Factories
         public virtual async Task<IList<PageNavigationItemModel>> PreparePageNavigationItemModelAsync(int pageId, IList<PageNavigationItemModel> result, IList<CMSPage> pages)
         {
             //prepare model category items
-            var model = pages
+            var directChildPages = pages
                 .Where(p => p.ParentPageId == pageId)
                 .OrderBy(p => p.DisplayOrder).ThenBy(n => n.Id);
-            foreach (var page in model)
+            foreach (var page in directChildPages)
             {
                 if(pageId == 0 && page.HasPersonalTree)
                     continue;
@@ -841,15 +831,13 @@ namespace MelveVo.Plugin.Misc.CMSManager.Factories
                 }
                 else
                 {
-                    var storeId = store.Id;
-
-                    var parentPagess = new List<int>();
+                    var parentPageIds = new List<int>();
                     if (page == null)
-                        parentPagess.Add(0);
+                        parentPageIds.Add(0);
                     else
-                        parentPagess.Add(page.Id);
+                        parentPageIds.Add(page.Id);
 
-                    pages = await _pageService.SearchPagesAsync(pageGroupIds: parentPagess, storeId: storeId,
+                    pages = await _pageService.SearchPagesAsync(pageGroupIds: parentPageIds, storeId: store.Id,
                         languageId: (await _workContext.GetWorkingLanguageAsync()).Id,
                         customer: customer,
                         pageIndex: command.PageNumber - 1,

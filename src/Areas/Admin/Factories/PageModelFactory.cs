@@ -135,7 +135,7 @@ public class PageModelFactory : IPageModelFactory
     /// <summary>
     /// The same as in nop.Web.Framework.Factories.AbstractModelFactory
     /// </summary>
-    private async Task PrepareFoxSelectListAsync(IList<SelectListItem> items, bool withSpecialDefaultItem = true, string defaultItemText = null)
+    private async Task PreparePageTypeSelectListAsync(IList<SelectListItem> items, bool withSpecialDefaultItem = true, string defaultItemText = null)
     {
         ArgumentNullException.ThrowIfNull(items);
 
@@ -180,7 +180,7 @@ public class PageModelFactory : IPageModelFactory
         //prepare available stores
         await _baseAdminModelFactory.PrepareStoresAsync(searchModel.AvailableStores);
 
-        await PrepareFoxSelectListAsync(searchModel.AvailablePageTypes, true);
+        await PreparePageTypeSelectListAsync(searchModel.AvailablePageTypes, true);
 
         searchModel.HideStoresList = _catalogSettings.IgnoreStoreLimitations || searchModel.AvailableStores.SelectionIsNotPossible();
 
@@ -201,7 +201,7 @@ public class PageModelFactory : IPageModelFactory
             0, 0, 0, 0, 0,
             searchModel.Page - 1, searchModel.PageSize, searchModel.SearchStoreId, null, true);
 
-        var allGroupedPages = await _pageService.GetAllPagesAsync("", 10, 0, 0, 0, 0, 0,
+        var allGroupedPages = await _pageService.GetAllPagesAsync("", (int)PageType.GroupedPage, 0, 0, 0, 0, 0,
             0, int.MaxValue - 1, 0, null, true);
         //prepare list model
         return await new PageListModel().PrepareToGridAsync(searchModel, pages, () =>
@@ -297,40 +297,40 @@ public class PageModelFactory : IPageModelFactory
             model.Locales = await _localizedModelFactory.PrepareLocalizedModelsAsync(localizedModelConfiguration);
 
             //prepare available page templates
-            model.NumberOfAvailableGroups = (await _pageService.GetAllPagesAsync("", 10, 0, 0, 0, 0, 0, 0, 1, 0, null, true)).TotalCount;
+            model.NumberOfAvailableGroups = (await _pageService.GetAllPagesAsync("", (int)PageType.GroupedPage, 0, 0, 0, 0, 0, 0, 1, 0, null, true)).TotalCount;
             var templates = await _pageTemplateService.GetAllPageTemplatesAsync();
 
-            foreach (var simpleTemplate in templates)
+            foreach (var template in templates)
             {
-                if (simpleTemplate.PageType == PageType.SimplePage)
+                if (template.PageType == PageType.SimplePage)
                 {
                     model.AvailableSimplePageTemplates.Add(new SelectListItem
                     {
-                        Text = simpleTemplate.Name,
-                        Value = simpleTemplate.Id.ToString()
+                        Text = template.Name,
+                        Value = template.Id.ToString()
                     });
                 }
                 else
                 {
                     model.AvailableGroupedPageTemplates.Add(new SelectListItem
                     {
-                        Text = simpleTemplate.Name,
-                        Value = simpleTemplate.Id.ToString()
+                        Text = template.Name,
+                        Value = template.Id.ToString()
                     });
                 }
             }
 
             //prepare available parent pages
-            var allParentPages = await _pageService.GetAllPagesAsync("", 10, 0, 0, 0, 0, 0, 0, int.MaxValue - 1, 0, null, true);
+            var allParentPages = await _pageService.GetAllPagesAsync("", (int)PageType.GroupedPage, 0, 0, 0, 0, 0, 0, int.MaxValue - 1, 0, null, true);
 
-            foreach (var pageBreadcrumb in allParentPages)
+            foreach (var parentPage in allParentPages)
             {
-                if (cmsPage == null || pageBreadcrumb.Id != cmsPage.Id)
+                if (cmsPage == null || parentPage.Id != cmsPage.Id)
                 {
                     model.AvailableParentPages.Add(new SelectListItem
                     {
-                        Value = pageBreadcrumb.Id.ToString(),
-                        Text = await _pageProcessingService.GetFormattedBreadCrumbAsync(pageBreadcrumb, allParentPages)
+                        Value = parentPage.Id.ToString(),
+                        Text = await _pageProcessingService.GetFormattedBreadCrumbAsync(parentPage, allParentPages)
                     });
                 }
             }
@@ -503,7 +503,7 @@ public class PageModelFactory : IPageModelFactory
             return pageCategories.SelectAwait(async x =>
             {
                 var category = await _categoryService.GetCategoryByIdAsync(x.CategoryId);
-                var parentCategory = category != null
+                var categoryBreadcrumb = category != null
                     ? await _categoryService.GetFormattedBreadCrumbAsync(
                         await _categoryService.GetCategoryByIdAsync(x.CategoryId))
                     : "Unknown";
@@ -513,7 +513,7 @@ public class PageModelFactory : IPageModelFactory
                     Id = x.Id,
                     PageId = x.PageId,
                     CategoryId = x.CategoryId,
-                    Category = parentCategory,
+                    Category = categoryBreadcrumb,
                     Published = category?.Published ?? false,
                     DisplayOrder = x.DisplayOrder
                 };
@@ -591,7 +591,7 @@ public class PageModelFactory : IPageModelFactory
     public virtual async Task<ChildGroupedPageListModel> PrepareChildGroupedPageListModelAsync(ChildGroupedPageSearchModel searchModel)
     {
         //get childs
-        var childPages = await _pageService.GetAllPagesAsync("", 10, searchModel.PageId, 0, 0, 0, 0,
+        var childPages = await _pageService.GetAllPagesAsync("", (int)PageType.GroupedPage, searchModel.PageId, 0, 0, 0, 0,
             searchModel.Page - 1, searchModel.PageSize, 0, null, false);
 
         //prepare list model
@@ -750,7 +750,7 @@ public class PageModelFactory : IPageModelFactory
         var pages = await _pageService.GetAllPagesAsync(groupPageId: groupedPageId, productId: productId, categoryId: categoryId, manufacturerId: manufacturerId,
             pageIndex: searchModel.Page - 1, pageSize: searchModel.PageSize, showHidden: true);
 
-        var allGroupedPages = await _pageService.GetAllPagesAsync("", 10, 0, 0, 0, 0, 0,
+        var allGroupedPages = await _pageService.GetAllPagesAsync("", (int)PageType.GroupedPage, 0, 0, 0, 0, 0,
             0, int.MaxValue - 1, 0, null, true);
 
         //prepare list model
