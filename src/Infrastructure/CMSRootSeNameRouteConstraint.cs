@@ -19,10 +19,10 @@ public class CMSRootSeNameRouteConstraint : IRouteConstraint
         var slug = objSlug.ToString();
         if (string.IsNullOrEmpty(slug)) return false;
 
-        var _urlRecordService = httpContext.RequestServices?.GetService<IUrlRecordService>();
-        if (_urlRecordService == null) return false;
+        var urlRecordService = httpContext.RequestServices?.GetService<IUrlRecordService>();
+        if (urlRecordService == null) return false;
 
-        var urlRecord = _urlRecordService.GetBySlugAsync(slug).GetAwaiter().GetResult();
+        var urlRecord = urlRecordService.GetBySlugAsync(slug).GetAwaiter().GetResult();
 
         return urlRecord != null && string.Equals(urlRecord.EntityName, CMSManagerDefaults.EntityName, StringComparison.InvariantCultureIgnoreCase);
     }

@@ -89,7 +89,7 @@ public interface IPageService
     /// This lists page-group links by the group id, while GetPageGroupsByPageIdAsync goes from the
     /// page side.
     /// </summary>
-    Task<IPagedList<CMSPageGroup>> GetPageGroupsByPageGroupIdAsync(int pagegroupId, int pageIndex = 0, int pageSize = int.MaxValue - 1);
+    Task<IPagedList<CMSPageGroup>> GetPageGroupsByPageGroupIdAsync(int pageGroupId, int pageIndex = 0, int pageSize = int.MaxValue - 1);
 
     /// <summary>
     /// The default page size here is int.MaxValue, not int.MaxValue - 1 as on the other paged

@@ -123,7 +123,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Services
         /// <summary>
         /// Return if page must be inserted in list and go out foreach cycle
         /// </summary>
-        private async Task<bool> ReturnIsValidAsync(CMSPage page, IList<CMSPage> pages, bool ignoreACLandStore = false)
+        private async Task<bool> AddIfAllowedAndIsFullAsync(CMSPage page, IList<CMSPage> pages, bool ignoreACLandStore = false)
         {
             if (!ignoreACLandStore)
             {
@@ -156,7 +156,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Services
         /// <summary>
         /// Return if product must be inserted in list and go out foreach cycle
         /// </summary>
-        private async Task<bool> ReturnIsValidAsync(Product product, IList<Product> products)
+        private async Task<bool> AddIfAllowedAndIsFullAsync(Product product, IList<Product> products)
         {
             //deleted or unpublished products are filtered out
             if (product.Deleted || !product.Published)
@@ -229,7 +229,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Services
             {
                 foreach (var product in await _productService.GetProductsByIdsAsync(productIds.ToArray()))
                 {
-                    if (await ReturnIsValidAsync(product, products))
+                    if (await AddIfAllowedAndIsFullAsync(product, products))
                     {
                         return products;
                     }
@@ -261,7 +261,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Services
 
                         if (product != null)
                         {
-                            if (await ReturnIsValidAsync(product, products))
+                            if (await AddIfAllowedAndIsFullAsync(product, products))
                             {
                                 return products;
                             }
@@ -295,7 +295,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Services
 
                         if (product != null)
                         {
-                            if (await ReturnIsValidAsync(product, products))
+                            if (await AddIfAllowedAndIsFullAsync(product, products))
                             {
                                 return products;
                             }
@@ -359,7 +359,6 @@ namespace MelveVo.Plugin.Misc.CMSManager.Services
             if (productId == 0)
                 return new List<CMSPage>();
 
-            var pages = new List<CMSPage>();
             var query = _pageRepository.Table;
 
             query = query.Where(c => c.Published
@@ -376,7 +375,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Services
             query = query.OrderByDescending(b => b.DateUtc).ThenByDescending(b => b.Id);
 
             var temp = await query.ToListAsync();
-            pages = temp;
+            var pages = temp;
 
             if (temp.Any() && temp.Count() >= _cmsManagerSettings.ProductPagePagesPerPage)
             {
@@ -396,19 +395,19 @@ namespace MelveVo.Plugin.Misc.CMSManager.Services
 
                     query = await PreparePagesQueryAsync(query, storeId, customer);
 
-                    var pageCategoryQuery = from c in query
+                    var pageManufacturerQuery = from c in query
                                             join pc in _pageManufacturerRepository.Table on c.Id equals pc.PageId
                                             where manufacturerIds.Contains(pc.ManufacturerId)
                                             select c;
 
-                    query = pageCategoryQuery;
+                    query = pageManufacturerQuery;
                     query = query.OrderByDescending(b => b.DateUtc).ThenByDescending(b => b.Id);
 
                     temp = await query.ToListAsync();
 
                     foreach (var page in temp)
                     {
-                        if (await ReturnIsValidAsync(page, pages, true))
+                        if (await AddIfAllowedAndIsFullAsync(page, pages, true))
                         {
                             return pages;
                         }
@@ -438,7 +437,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Services
 
                     foreach (var page in temp)
                     {
-                        if (await ReturnIsValidAsync(page, pages, true))
+                        if (await AddIfAllowedAndIsFullAsync(page, pages, true))
                         {
                             return pages;
                         }
@@ -517,20 +516,20 @@ namespace MelveVo.Plugin.Misc.CMSManager.Services
 
             var result = new List<CMSPage>();
          
-            var alreadyProcessedCategoryIds = new List<int>();
+            var alreadyProcessedPageIds = new List<int>();
 
             while (page != null && //not null
                 !page.Deleted && //not deleted
                 (showHidden || page.Published) && //published
                 (showHidden || await _aclService.AuthorizeAsync(page)) && //ACL
                 (showHidden || await _storeMappingService.AuthorizeAsync(page)) && //store mapping
-                !alreadyProcessedCategoryIds.Contains(page.Id)) //prevent circular references
+                !alreadyProcessedPageIds.Contains(page.Id)) //prevent circular references
             {
                 result.Add(page);
 
                 if (!page.HasPersonalTree)
                 {
-                    alreadyProcessedCategoryIds.Add(page.Id);
+                    alreadyProcessedPageIds.Add(page.Id);
                     page = allPages != null ? allPages.FirstOrDefault(c => c.Id == page.ParentPageId)
                         : await _pageService.GetPageByIdAsync(page.ParentPageId);
                 }

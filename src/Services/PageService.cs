@@ -82,26 +82,26 @@ public class PageService : IPageService
     /// <returns>List of page group ID with children ID</returns>
     private async Task<List<int>> ExpandPageGroupIdsAsync(List<int> pageGroupIds)
     {
-        List<int> query;
+        List<int> childGroupIds;
         if (pageGroupIds.Count == 1 && pageGroupIds[0] == 0)
         {
-            query = await (from p in _pageRepository.Table
-                           where (!p.Deleted && p.Published && p.PageTypeId == 10 && p.ParentPageId == 0 && !p.HasPersonalTree)
+            childGroupIds = await (from p in _pageRepository.Table
+                           where (!p.Deleted && p.Published && p.PageTypeId == (int)PageType.GroupedPage && p.ParentPageId == 0 && !p.HasPersonalTree)
                            select p.Id).ToListAsync();
 
             pageGroupIds = [];
         }
         else
         {
-            query = await (from p in _pageRepository.Table
-                           where (!p.Deleted && p.Published && p.PageTypeId == 10 && pageGroupIds.Contains(p.ParentPageId))
+            childGroupIds = await (from p in _pageRepository.Table
+                           where (!p.Deleted && p.Published && p.PageTypeId == (int)PageType.GroupedPage && pageGroupIds.Contains(p.ParentPageId))
                            select p.Id).ToListAsync();
         }
 
-        if (query.Any())
+        if (childGroupIds.Any())
         {
-            List<int> pageGroupIds2 = await ExpandPageGroupIdsAsync(query);
-            pageGroupIds.AddRange(pageGroupIds2);
+            List<int> descendantGroupIds = await ExpandPageGroupIdsAsync(childGroupIds);
+            pageGroupIds.AddRange(descendantGroupIds);
         }
         return pageGroupIds;
     }
@@ -237,7 +237,7 @@ public class PageService : IPageService
 
         query = query.Where(p => !p.Deleted &&
             p.Published &&
-            p.PageTypeId == 10 &&
+            p.PageTypeId == (int)PageType.GroupedPage &&
             p.ParentPageId == 0 &&
             !p.HasPersonalTree);
 
@@ -533,7 +533,7 @@ public class PageService : IPageService
         if ((storeId > 0 && !_catalogSettings.IgnoreStoreLimitations) ||
             (customer != null && !_catalogSettings.IgnoreAcl))
         {
-            var filteredPages = new List<int>();
+            var filteredPageIds = new List<int>();
 
             var pages = await GetPagesByIdsAsync(query.Select(c => c.GroupId).ToArray());
             foreach (var page in pages)
@@ -545,11 +545,11 @@ public class PageService : IPageService
                 if (customer != null && !_catalogSettings.IgnoreAcl && !await _aclService.AuthorizeAsync(page, customer))
                     continue;
 
-                filteredPages.Add(page.Id);
+                filteredPageIds.Add(page.Id);
             }
 
             query = from pc in query
-                    where filteredPages.Contains(pc.GroupId)
+                    where filteredPageIds.Contains(pc.GroupId)
                     select pc;
         }
 
@@ -660,7 +660,7 @@ public class PageService : IPageService
     public virtual async Task<IList<PageTag>> GetAllPageTagsAsync(int storeId, Customer customer = null, bool showHidden = false)
     {
         var pageTags = new List<PageTag>();
-        var pages = await GetAllPagesAsync(storeId: storeId, customer: customer, showHidden: showHidden, pageTypeId: 5);
+        var pages = await GetAllPagesAsync(storeId: storeId, customer: customer, showHidden: showHidden, pageTypeId: (int)PageType.SimplePage);
 
         foreach (var page in pages)
         {
@@ -711,7 +711,7 @@ public class PageService : IPageService
 
         var query = _pageRepository.Table;
 
-        query = query.Where(p => !p.Deleted && p.Published && p.PageTypeId == 5);
+        query = query.Where(p => !p.Deleted && p.Published && p.PageTypeId == (int)PageType.SimplePage);
 
         if (!string.IsNullOrWhiteSpace(keywords))
         {
@@ -784,9 +784,7 @@ public class PageService : IPageService
                 break;
         }
 
-        var pages = await query.ToPagedListAsync(pageIndex, pageSize);
-
-        return pages;
+        return await query.ToPagedListAsync(pageIndex, pageSize);
     }
     #endregion
 }
