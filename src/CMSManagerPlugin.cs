@@ -78,9 +78,7 @@ public class CMSManagerPlugin : BasePlugin, IMiscPlugin, IWidgetPlugin
         var baseUri = _webHelper.GetStoreLocation();
 
         //URL to the page where the plugin is configured
-        var configurationUrl = $"{baseUri}Admin/CMSManagerSettings/Configure";
-
-        return configurationUrl;
+        return $"{baseUri}Admin/CMSManagerSettings/Configure";
     }
 
     /// <summary>
@@ -256,7 +254,7 @@ public class CMSManagerPlugin : BasePlugin, IMiscPlugin, IWidgetPlugin
         var emailAccountSettings = EngineContext.Current.Resolve<EmailAccountSettings>();
         var messageTemplate = new MessageTemplate
         {
-            Name = PluginMessageTemplateNames.ContentNoFound,
+            Name = PluginMessageTemplateNames.ContentNotFound,
             IsActive = true,
             LimitedToStores = false,
             Subject = "Requested page was not found",
@@ -315,7 +313,7 @@ public class CMSManagerPlugin : BasePlugin, IMiscPlugin, IWidgetPlugin
         }
 
         var messageTemplateService = EngineContext.Current.Resolve<IMessageTemplateService>();
-        var templates = (await messageTemplateService.GetMessageTemplatesByNameAsync(PluginMessageTemplateNames.ContentNoFound))
+        var templates = (await messageTemplateService.GetMessageTemplatesByNameAsync(PluginMessageTemplateNames.ContentNotFound))
             .Concat(await messageTemplateService.GetMessageTemplatesByNameAsync(CMSManagerDefaults.PAGE_COMMENT_NOTIFICATION_TEMPLATE_SYSTEM_NAME)).ToList();
         foreach (var messageTemplate in templates)
         {
@@ -366,7 +364,7 @@ public class CMSManagerPlugin : BasePlugin, IMiscPlugin, IWidgetPlugin
 
                 //update pages
                 var pageService = EngineContext.Current.Resolve<IPageService>();
-                var pages = await pageService.GetAllPagesAsync(pageTypeId: 10, showHidden: true);
+                var pages = await pageService.GetAllPagesAsync(pageTypeId: (int)PageType.GroupedPage, showHidden: true);
                 foreach (var page in pages)
                 {
                     page.PageTemplateId = pageTemplate.Id;

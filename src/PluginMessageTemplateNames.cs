@@ -5,5 +5,5 @@ namespace MelveVo.Plugin.Misc.CMSManager;
 /// </summary>
 public static class PluginMessageTemplateNames
 {
-    public const string ContentNoFound = "CMSManager.ContentNotFound";
+    public const string ContentNotFound = "CMSManager.ContentNotFound";
 }

@@ -107,9 +107,9 @@ public class SitemapCreatedEventConsumer : IConsumer<SitemapCreatedEvent> {
 
         var store = await _storeContext.GetCurrentStoreAsync();
         var customer = await _workContext.GetCurrentCustomerAsync();
-        var _pages = await _pageService.GetAllPagesAsync(storeId: store.Id);
+        var pages = await _pageService.GetAllPagesAsync(storeId: store.Id);
 
-        var sitemapUrls = await _pages.ToList().FindAll(t => t.IncludeInSitemap == true)
+        return await pages.ToList().FindAll(t => t.IncludeInSitemap == true)
            .ToAsyncEnumerable()
            .SelectAwait(async page => {
                return await GetUrlAsync(
@@ -120,9 +120,6 @@ public class SitemapCreatedEventConsumer : IConsumer<SitemapCreatedEvent> {
            })
            .ToListAsync()
            ;
-
-        return sitemapUrls;
-
     }
 
     public async Task HandleEventAsync(SitemapCreatedEvent eventMessage) {

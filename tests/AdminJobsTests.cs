@@ -21,7 +21,7 @@ using Nop.Services.Configuration;
 namespace MelveVo.Plugin.Misc.CMSManager.Tests;
 
 /// <summary>
-/// Admin jobs 2-15, posted to the running host as the signed-in administrator. Each test removes the pages it made.
+/// The administrator's work, posted to the running host as the signed-in administrator. Each test removes the pages it made.
 /// </summary>
 [Collection(nameof(HostCollection))]
 public class AdminJobsTests(HostFixture host) : IAsyncLifetime
@@ -186,7 +186,7 @@ public class AdminJobsTests(HostFixture host) : IAsyncLifetime
     [Fact]
     public async Task ExtendTrialIsRefusedByTheLicenceServer()
     {
-        // ExtendTrial then writes its debug page under the hidden PluginLog.Folder (GAPS D2), which fails
+        // ExtendTrial then writes its debug page under the hidden PluginLog.Folder, which fails
         Assert.Equal(HttpStatusCode.InternalServerError, (await _admin.GetAsync(Settings + "ExtendTrial")).StatusCode);
 
         var (renewed, errors) = await host.WithServicesAsync(async sp =>

@@ -18,7 +18,7 @@ namespace MelveVo.Plugin.Misc.CMSManager.Tests;
 public class InstallTests(HostFixture host)
 {
     private const string Installed = "7 tables, 2 templates, settings True, widget True, 2 message templates, resources True, permission True, root slug True, comment count INTEGER";
-    // The root slug stays: uninstall looks it up by the hidden PluginLog.Folder entity name (GAPS D2).
+    // The root slug stays: uninstall looks it up by the hidden PluginLog.Folder entity name.
     private const string Removed = "0 tables, 0 templates, settings False, widget False, 0 message templates, resources False, permission False, root slug True, comment count ";
 
     /// <summary>What install leaves in the database, in one line.</summary>
@@ -35,7 +35,7 @@ public class InstallTests(HostFixture host)
         var templates = tables == 7 ? sp.GetRequiredService<IRepository<CMSPageTemplate>>().Table.Count(t => t.Name == "Common") : 0;
         var widget = (await sp.GetRequiredService<ISettingService>().LoadSettingAsync<WidgetSettings>()).ActiveWidgetSystemNames.Contains("MelveVo.CMSManager");
         var messageTemplates = sp.GetRequiredService<IRepository<MessageTemplate>>().Table
-            .Count(t => t.Name == PluginMessageTemplateNames.ContentNoFound || t.Name == CMSManagerDefaults.PAGE_COMMENT_NOTIFICATION_TEMPLATE_SYSTEM_NAME);
+            .Count(t => t.Name == PluginMessageTemplateNames.ContentNotFound || t.Name == CMSManagerDefaults.PAGE_COMMENT_NOTIFICATION_TEMPLATE_SYSTEM_NAME);
         return $"{tables} tables, {templates} templates, " +
             $"settings {sp.GetRequiredService<IRepository<Setting>>().Table.Any(s => s.Name.StartsWith("cmsmanagersettings."))}, widget {widget}, " +
             $"{messageTemplates} message templates, " +

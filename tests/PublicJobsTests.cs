@@ -15,7 +15,7 @@ using Nop.Services.Configuration;
 namespace MelveVo.Plugin.Misc.CMSManager.Tests;
 
 /// <summary>
-/// Public jobs 16-29: a visitor's requests to the running host, on pages the administrator made. Each test removes its pages.
+/// A visitor's requests to the running host, on pages the administrator made. Each test removes its pages.
 /// </summary>
 [Collection(nameof(HostCollection))]
 public class PublicJobsTests(HostFixture host) : IAsyncLifetime

@@ -74,11 +74,11 @@ public class CMSPageTreeNavigationViewComponent : NopViewComponent
             await _logger.LogMessageAsync(message);
     }
 
-    private bool IsActive(int id, IList<PageNavigationItemModel> items)
+    private bool MarkActivePath(int id, IList<PageNavigationItemModel> items)
     {
         foreach (var item in items)
         {
-            if (IsActive(id, item.SubNavigationItems))
+            if (MarkActivePath(id, item.SubNavigationItems))
             {
                 item.IsActive = true;
                 return true;
@@ -93,13 +93,13 @@ public class CMSPageTreeNavigationViewComponent : NopViewComponent
         return false;
     }
 
-    private void Consoala(PageNavigationItemModel model, int level, StringBuilder sb)
+    private void AppendNavigationItemDebugInfo(PageNavigationItemModel model, int level, StringBuilder sb)
     {
         level++;
         sb.AppendLine($"{new string(' ', level)}Id: {model.Id} Name: {model.Name} SC: {model.SubNavigationItems.Count} Is Active: {model.IsActive} NOP: {model.NumberOfPages}");
         foreach (var item in model.SubNavigationItems)
         {
-            Consoala(item, level, sb);
+            AppendNavigationItemDebugInfo(item, level, sb);
         }
     }
 
@@ -173,7 +173,7 @@ public class CMSPageTreeNavigationViewComponent : NopViewComponent
         {
             var navigationModel = new PageNavigationMenuModel();
 
-            var pages = await _pageService.GetAllPagesAsync("", 10, 0, 0, 0, 0, 0, 0, int.MaxValue - 1, store.Id, customer, false);
+            var pages = await _pageService.GetAllPagesAsync("", (int)PageType.GroupedPage, 0, 0, 0, 0, 0, 0, int.MaxValue - 1, store.Id, customer, false);
 
             var navigationItems = await _pageDetailsModelFactory
                 .PreparePageNavigationItemModelAsync(rootId, new List<PageNavigationItemModel>(), pages);
@@ -189,7 +189,7 @@ public class CMSPageTreeNavigationViewComponent : NopViewComponent
 
         navModel.CurrentPageId = pageId;
 
-        IsActive(defaultPageGroupId, navModel.NavigationItems);
+        MarkActivePath(defaultPageGroupId, navModel.NavigationItems);
 
         if (_showDebugInfo)
         {
@@ -197,7 +197,7 @@ public class CMSPageTreeNavigationViewComponent : NopViewComponent
             sb.AppendLine($"First sub Id: {rootId} {rootName}");
             foreach (var item in navModel.NavigationItems)
             {
-                Consoala(item, 1, sb);
+                AppendNavigationItemDebugInfo(item, 1, sb);
             }
             await LogAsync($@"{sb}");
         }

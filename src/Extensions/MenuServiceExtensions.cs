@@ -138,9 +138,6 @@ public static class MenuServiceExtensions
         if (menuItem is not null)
             return;
 
-        //localization
-        var locService = EngineContext.Current.Resolve<ILocalizationService>();
-
         //create a menu item
         var mi = new MenuItem
         {

@@ -55,14 +55,14 @@ namespace MelveVo.Plugin.Misc.CMSManager.Extensions
 
                 //tokens
                 var tokens = new List<Token>();
-                var _messageTokenProvider = EngineContext.Current.Resolve<IMessageTokenProvider>();
-                await _messageTokenProvider.AddStoreTokensAsync(tokens, store, emailAccount, languageId);
-                await _messageTokenProvider.AddPageCommentTokensAsync(tokens, pageComment, languageId);
+                var messageTokenProvider = EngineContext.Current.Resolve<IMessageTokenProvider>();
+                await messageTokenProvider.AddStoreTokensAsync(tokens, store, emailAccount, languageId);
+                await messageTokenProvider.AddPageCommentTokensAsync(tokens, pageComment, languageId);
 
                 //event notification
                 var customer = await EngineContext.Current.Resolve<ICustomerService>().GetCustomerByIdAsync(pageComment.CustomerId);
                 if (customer is not null)
-                    await _messageTokenProvider.AddCustomerTokensAsync(tokens, customer);
+                    await messageTokenProvider.AddCustomerTokensAsync(tokens, customer);
 
                 await EngineContext.Current.Resolve<IEventPublisher>().MessageTokensAddedAsync(messageTemplate, tokens);
 
@@ -78,9 +78,9 @@ namespace MelveVo.Plugin.Misc.CMSManager.Extensions
                     body += CMSManagerDefaults.TrialModeHtmlNoticeMessage;
                 }
 
-                var _tokenizer = EngineContext.Current.Resolve<ITokenizer>();
-                var subjectReplaced = _tokenizer.Replace(subject, tokens, false);
-                var bodyReplaced = _tokenizer.Replace(body, tokens, true);
+                var tokenizer = EngineContext.Current.Resolve<ITokenizer>();
+                var subjectReplaced = tokenizer.Replace(subject, tokens, false);
+                var bodyReplaced = tokenizer.Replace(body, tokens, true);
 
                 var email = new QueuedEmail
                 {

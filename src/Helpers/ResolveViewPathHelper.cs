@@ -38,7 +38,7 @@ public class ResolveViewPathHelper
             if (fileProvider.FileExists(fileProvider.MapPath(currentViewPath)))
                 return currentViewPath;
 
-            return currentViewPath = $"{PluginLog.Folder}/Views/" + file;
+            return $"{PluginLog.Folder}/Views/" + file;
         });
     }
 
@@ -63,7 +63,7 @@ public class ResolveViewPathHelper
             if (fileProvider.FileExists(fileProvider.MapPath(currentViewPath)))
                 return currentViewPath;
 
-            return currentViewPath = $"{PluginLog.Folder}/" + file;
+            return $"{PluginLog.Folder}/" + file;
         });
     }
 }

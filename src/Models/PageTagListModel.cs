@@ -15,16 +15,16 @@ public record PageTagListModel : BaseNopModel
     /// <summary>
     /// Get font size interval between 75 - 150
     /// </summary>
-    /// <param name="blogPostTag">Page tag model</param>
+    /// <param name="tag">Page tag model</param>
     /// <returns>Font size interval between 75 - 150</returns>
-    public int GetFontSize(PageTagModel blogPostTag)
+    public int GetFontSize(PageTagModel tag)
     {
         var weights = new List<double>();
         foreach (var pageTag in Tags)
             weights.Add(pageTag.PageCount);
 
         var standardDeviation = StdDev(weights, out var mean);
-        var weight = blogPostTag.PageCount;
+        var weight = tag.PageCount;
         return GetFontSize(weight, mean, standardDeviation);
     }
 
